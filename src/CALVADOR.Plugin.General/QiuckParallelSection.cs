@@ -1,0 +1,182 @@
+using System;
+using System.Text;
+using System.Windows;
+
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.DB;
+using CALVADOR.Plugin.Common.Log;
+using System.Data.SqlClient;
+using System.IO.Packaging;
+using Autodesk.Revit.UI.Selection;
+using CALVADOR.Plugin.Common.Revit.Widgets;
+namespace CALVADOR.Plugin.General
+{
+    [Transaction(TransactionMode.Manual)]
+    public class QiuckParallelSection : Contracts.Revit.CustomExternalCommand
+    {
+        public QiuckParallelSection() { IsSingleThreadExecute = true; }
+        protected override string ModuleCode => Author.Author.Authorize.codeGeneral;
+
+        private BoundingBoxXYZ GetSectionBox(XYZ viewdir, XYZ globalPoint, double len)
+        {
+            XYZ localY = XYZ.BasisZ.CrossProduct(viewdir);
+            //创建视图剖切框
+            BoundingBoxXYZ boundingBoxXYZ = null;
+            Transform tran = Transform.Identity;
+            tran.BasisX = localY;
+            tran.BasisY = XYZ.BasisZ;
+            tran.BasisZ = viewdir;
+            tran.Origin = globalPoint;
+            boundingBoxXYZ = new BoundingBoxXYZ()
+            {
+                Transform = tran
+            };
+            // m to feet
+            double m2f = UnitUtils.Convert(1, UnitTypeId.Meters, UnitTypeId.Feet);
+            boundingBoxXYZ.Min = new XYZ(-len / 2 - 5, -5 * m2f, 0);
+            boundingBoxXYZ.Max = new XYZ(len / 2 + 5, 5 * m2f, 5);
+            return boundingBoxXYZ;
+        }
+
+        /// <summary>
+        /// 根据方向向量获取法向量
+        /// </summary>
+        /// <param name="dir"></param>
+        /// <returns></returns>
+        public XYZ getNormal(XYZ dir)
+        {
+            XYZ v = null;
+            if (dir.IsParallel(XYZ.BasisX))
+            {
+                v = dir.CrossProduct(XYZ.BasisY).Normalize();
+            }
+            else if (dir.IsParallel(XYZ.BasisY))
+            {
+                v = dir.CrossProduct(XYZ.BasisX).Normalize();
+            }
+            else if (dir.IsParallel(XYZ.BasisZ))
+            {
+                v = dir.CrossProduct(XYZ.BasisX);
+            }
+            else
+            {
+                v = dir.CrossProduct(XYZ.BasisX);
+            }
+            return v;
+        }
+
+
+
+
+        private Line GetLine(Element ele, XYZ point, Document doc)
+        {
+            Line outLine = null;
+            try
+            {
+
+                double dis = 100;//最大距离
+                                 //遍历所有的平面找到距离点最近的平面线
+                Options opt = new Options();
+                opt.DetailLevel = ViewDetailLevel.Fine;
+                opt.ComputeReferences = true;//包含参考，选择面时用
+                GeometryElement gele = ele.get_Geometry(opt);
+                foreach (GeometryObject i in gele)
+                {
+                    if (i is Solid)
+                    {
+                        Solid sld = i as Solid;
+                        foreach (object j in sld.Faces)
+                        {
+                            if (j is PlanarFace)
+                            {
+                                PlanarFace pf = j as PlanarFace;
+                                outLine = FaceNewModelLine(doc, pf.Reference, point, ref dis, outLine);
+                                continue;
+                            }
+                        }
+                    }
+                    else if (i is GeometryInstance)
+                    {
+                        GeometryInstance gi = i as GeometryInstance;
+                        GeometryElement gef = gi.GetInstanceGeometry();
+                        foreach (GeometryObject j in gef)
+                        {
+                            if (j is Solid)
+                            {
+                                Solid sld = j as Solid;
+                                foreach (object k in sld.Faces)
+                                {
+                                    if (k is PlanarFace)
+                                    {
+                                        PlanarFace pf = k as PlanarFace;
+                                        outLine = FaceNewModelLine(doc, pf.Reference, point, ref dis, outLine);
+                                        continue;
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            catch
+            {
+                outLine = null;
+            }
+            return outLine;
+        }
+
+        private Line FaceNewModelLine(Document doc, Reference reference, XYZ point, ref double minDis, Line minLine)
+        {
+            try
+            {
+                Element ele = doc.GetElement(reference.ElementId);
+                //获取仅平面线集合
+                EdgeArrayArray ea = (ele.GetGeometryObjectFromReference(reference) as PlanarFace).EdgeLoops;
+                foreach (EdgeArray i in ea)
+                {
+                    foreach (Edge j in i)
+                    {
+                        if (j.AsCurve() is Line)
+                        {
+                            var l = j.AsCurve() as Line;
+                            double len = l.GetEndPoint(0).Y;
+                            bool isParallel = len.ToString() != (len = l.GetEndPoint(1).Y).ToString()
+                                ? false
+                                : true;
+                            if (!isParallel)
+                            {
+                                len = l.GetEndPoint(0).Z;
+                                isParallel = len.ToString() != (len = l.GetEndPoint(1).Z).ToString()
+                                    ? false
+                                    : true;
+                            }
+                            if (isParallel)
+                            {
+                                var p = new XYZ(l.Evaluate(0.5, true).X, l.Evaluate(0.5, true).Y, 0);
+                                Line ml = Line.CreateBound(p, point);
+                                if (minDis > ml.Length)
+                                {
+                                    minDis = ml.Length;
+                                    minLine = l;
+                                }
+                                continue;
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                minLine = null;
+            }
+            return minLine;
+        }
+
+        public class ElementFilter_Line : ISelectionFilter
+        {
+            public bool AllowElement(Element ele) => ele.Location is LocationCurve;
+            public bool AllowReference(Reference reference, XYZ position) { return true; }
+        }
+    }
+}
