@@ -24,7 +24,7 @@ using Autodesk.Revit.DB.Events;
 
 namespace Autodesk.Revit.ApplicationServices
 {
-    public class Application
+    public partial class Application
     {
         private Autodesk.Revit.DB.Color background = new Autodesk.Revit.DB.Color(255, 255, 255);
 
@@ -104,7 +104,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class Document
+    public partial class Document
     {
         internal readonly SortedDictionary<int, Element> elements = new SortedDictionary<int, Element>();
         internal readonly Stack<ChangeLog> logs = new Stack<ChangeLog>();

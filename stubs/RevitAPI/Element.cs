@@ -9,7 +9,7 @@ using System.Xml.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public class Element
+    public partial class Element
     {
         private string name = "";
         internal readonly List<Parameter> parameters = new List<Parameter>();
@@ -174,7 +174,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class ElementType : Element
+    public partial class ElementType : Element
     {
         protected ElementType() { }
         public virtual string FamilyName => GetType().Name;
@@ -192,7 +192,7 @@ namespace Autodesk.Revit.DB
         public bool IsEmpty => Count == 0;
     }
 
-    public class Parameter
+    public partial class Parameter
     {
         internal readonly BuiltInParameter bip;
         internal object value;
@@ -296,7 +296,7 @@ namespace Autodesk.Revit.DB
         public static Category GetCategory(Document document, BuiltInCategory category) => document.Settings.Categories.get_Item(category);
     }
 
-    public class Categories : IEnumerable<Category>
+    public partial class Categories : IEnumerable<Category>
     {
         private static readonly (BuiltInCategory, string, CategoryType)[] Table =
         {
@@ -407,7 +407,7 @@ namespace Autodesk.Revit.DB
         public XYZ GlobalPoint { get; internal set; }
     }
 
-    public class Level : Element
+    public partial class Level : Element
     {
         private double elevation;
 

@@ -5,7 +5,7 @@ using System.Xml.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public class View : Element
+    public partial class View : Element
     {
         private ElementId viewTemplateId = ElementId.InvalidElementId;
 
@@ -49,6 +49,7 @@ namespace Autodesk.Revit.DB
             base.Read(x);
             IsTemplate = (bool?)x.Attribute("template") ?? false;
             viewTemplateId = Xml.Id(x, "viewTemplate");
+            ReadOverrides(x);
         }
 
         internal override void Write(XElement x)
@@ -56,16 +57,17 @@ namespace Autodesk.Revit.DB
             base.Write(x);
             if (IsTemplate) x.SetAttributeValue("template", true);
             Xml.SetId(x, "viewTemplate", viewTemplateId);
+            WriteOverrides(x);
         }
     }
 
-    public class ViewPlan : View
+    public partial class ViewPlan : View
     {
         protected ViewPlan() { }
         public override ViewType ViewType => ViewType.FloorPlan;
     }
 
-    public class ViewSection : View
+    public partial class ViewSection : View
     {
         protected ViewSection() { }
         public override ViewType ViewType => ViewType.Section;
@@ -85,7 +87,7 @@ namespace Autodesk.Revit.DB
         public XYZ ForwardDirection { get; }
     }
 
-    public class View3D : View
+    public partial class View3D : View
     {
         private BoundingBoxXYZ sectionBox;
         private ViewOrientation3D orientation = new ViewOrientation3D(new XYZ(-1, -1, 1), new XYZ(1, 1, 2).Normalize(), new XYZ(1, 1, -1).Normalize());

@@ -37,14 +37,14 @@ namespace Autodesk.Revit.UI
         public View View => Application?.ActiveUIDocument?.ActiveView;
     }
 
-    public class UIControlledApplication
+    public partial class UIControlledApplication
     {
         private readonly UIApplication m_uiapplication;
 
         public UIControlledApplication(UIApplication application) { m_uiapplication = application; }
     }
 
-    public class UIApplication
+    public partial class UIApplication
     {
         private UIDocument active;
 
@@ -73,7 +73,7 @@ namespace Autodesk.Revit.UI
         }
     }
 
-    public class UIDocument
+    public partial class UIDocument
     {
         internal UIDocument(Document document, UIApplication application)
         {
@@ -111,7 +111,7 @@ namespace Autodesk.Revit.UI
     }
 
     /// <summary>A view's window. The stand-in's drawing area is a fixed 1600 x 900 pixel rectangle.</summary>
-    public class UIView
+    public partial class UIView
     {
         private IList<XYZ> corners;
 
@@ -212,7 +212,7 @@ namespace Autodesk.Revit.UI.Selection
         public XYZ Max { get; }
     }
 
-    public class Selection
+    public partial class Selection
     {
         private readonly Document document;
         private readonly Queue<object> answers = new Queue<object>();
