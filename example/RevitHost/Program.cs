@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -52,8 +53,16 @@ namespace RevitHost
                 }
             }
 
-            var type = typeof(CustomExternalCommand).Assembly.GetTypes()
-                .FirstOrDefault(t => t.Name == args[1] && typeof(IExternalCommand).IsAssignableFrom(t));
+            Type[] types;
+            try
+            {
+                types = typeof(CustomExternalCommand).Assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException ex)
+            {
+                types = ex.Types; // the WPF windows cannot load here; the commands can
+            }
+            var type = types.FirstOrDefault(t => t != null && t.Name == args[1] && typeof(IExternalCommand).IsAssignableFrom(t));
             if (type == null)
             {
                 Console.WriteLine($"No command class {args[1]} in the add-in.");
