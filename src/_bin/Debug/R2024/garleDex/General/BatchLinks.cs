@@ -122,7 +122,7 @@ namespace CALVADOR.Plugin.General
                                     ModelPath modelPath = ModelPathUtils.ConvertUserVisiblePathToModelPath(linkPath);
                                     RevitLinkOptions revitLinkOp = new RevitLinkOptions(true);
                                     LinkLoadResult linkLoadResult = RevitLinkType.Create(doc, modelPath, revitLinkOp);
-                                    if (linkLoadResult.LoadResult.ToString() == "Imported")
+                                    if (linkLoadResult.LoadResult == LinkLoadResultType.LinkLoaded)
                                     {
                                         RevitLinkInstance revitLinkInstance = RevitLinkInstance.Create(doc, linkLoadResult.ElementId);
                                         revitLinkInstance.Pinned = true;
