@@ -35,5 +35,23 @@ namespace CALVADOR.Plugin.Common.Helper
         /// </summary>
         public static string GetCacheGeneral(Type type, string fileName) =>
             Path.Combine(GetAssemblyDirectory(), "Cache", PluginType.General.ToString(), type.Name, fileName);
+
+        /// <summary>
+        /// 文件是否被占用（不能独占打开）
+        /// </summary>
+        public static bool IsFileInUse(string path)
+        {
+            try
+            {
+                using (new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                {
+                }
+                return false;
+            }
+            catch (IOException)
+            {
+                return true;
+            }
+        }
     }
 }
