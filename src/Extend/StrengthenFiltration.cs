@@ -12,7 +12,6 @@ using Autodesk.Revit.UI.Selection;
 using CALVADOR.Plugin.Author;
 using CALVADOR.Plugin.Common.Extend;
 using CALVADOR.Plugin.Common.Helper;
-using CALVADOR.Plugin.Contracts.Entity;
 using CALVADOR.Plugin.Contracts.Revit;
 using CALVADOR.Plugin.WPF.View;
 using CALVADOR.Plugin.WPF.ViewModel;

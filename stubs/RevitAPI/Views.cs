@@ -50,6 +50,7 @@ namespace Autodesk.Revit.DB
             IsTemplate = (bool?)x.Attribute("template") ?? false;
             viewTemplateId = Xml.Id(x, "viewTemplate");
             ReadOverrides(x);
+            ReadFilters(x);
         }
 
         internal override void Write(XElement x)
@@ -58,6 +59,7 @@ namespace Autodesk.Revit.DB
             if (IsTemplate) x.SetAttributeValue("template", true);
             Xml.SetId(x, "viewTemplate", viewTemplateId);
             WriteOverrides(x);
+            WriteFilters(x);
         }
     }
 

@@ -4,7 +4,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using CALVADOR.Plugin.Common.Log;
 using CALVADOR.Plugin.Contracts.Revit;
-using CALVADOR.Plugin.Interfaces.UserAuthorizationInterface;
 using CALVADOR.Plugin.WPF.View.AdvancedFiltering;
 
 namespace CALVADOR.Plugin.General
