@@ -22,11 +22,11 @@ namespace CALVADOR.Plugin.General;
 [Transaction(TransactionMode.Manual)]
 public class ToolSet : CustomExternalCommand
 {
-    private static RevitEventHandler revitEvent;
+    private static RevitEventHandler revitEvent = new RevitEventHandler();
 
     private static UIApplication uiApp;
 
-    private static System.Windows.Forms.Timer myTimer;
+    private static System.Windows.Forms.Timer myTimer = new System.Windows.Forms.Timer();
 
     private static int interval = 5000;
 
@@ -36,9 +36,9 @@ public class ToolSet : CustomExternalCommand
 
     private static UIDocument Uidoc;
 
-    private static System.EventHandler myTimerCallback;
+    private static System.EventHandler myTimerCallback = AtuoSave;
 
-    private static bool IsStart { get; set; }
+    private static bool IsStart { get; set; } = true;
 
     protected override string ModuleCode => Authorize.codeGeneral;
 

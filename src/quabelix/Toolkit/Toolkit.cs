@@ -4,7 +4,6 @@ using Autodesk.Revit.UI;
 #if !LVR && !CAI
 using System.Collections.ObjectModel;
 using CALVADOR.Plugin.Common.WPF;
-using CALVADOR.Plugin.Contracts.Localization;
 using CALVADOR.Plugin.WPF.View.Toolkit;
 using CALVADOR.Plugin.WPF.ViewModel;
 #endif
