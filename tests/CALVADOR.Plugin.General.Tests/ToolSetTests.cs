@@ -20,9 +20,9 @@ namespace CALVADOR.Plugin.General.Tests
   <ViewPlan id='10' name='Level 1'/>
   <ViewPlan id='12' name='Level 2'/>
   <FillPatternElement id='15' name='&lt;实体填充&gt;'/>
-  <Element id='20' name='Wall A' category='OST_Walls'><param name='Comments' type='String' value='fire'/><param name='Mark' type='String' value='W1'/><param name='Width' type='Double' value='1'/></Element>
-  <Element id='21' name='Wall B' category='OST_Walls'><param name='Comments' type='String' value=''/><param name='Mark' type='String' value='W2'/><param name='Width' type='Double' value='2' readonly='true'/></Element>
-  <Element id='22' name='Floor' category='OST_Floors'/>
+  <Element id='20' category='OST_Walls'><param name='Comments' type='String' value='fire'/><param name='Mark' type='String' value='W1'/><param name='Width' type='Double' value='1'/></Element>
+  <Element id='21' category='OST_Walls'><param name='Comments' type='String' value=''/><param name='Mark' type='String' value='W2'/><param name='Width' type='Double' value='2' readonly='true'/></Element>
+  <Element id='22' category='OST_Floors'/>
   <ElementType id='40' name='No Title' category='OST_Viewports'/>
   <ElementType id='41' name='Title w Line' category='OST_Viewports'/>
   <ViewSheet id='30' name='Plans' number='A101'/>
@@ -110,7 +110,7 @@ namespace CALVADOR.Plugin.General.Tests
         public void ToolSet_auto_save_switch_comes_back_from_the_cache()
         {
             Clear(FileHelper.GetFilePath(ToolSetWPFViewModel.CacheKey, PluginType.General));
-            // the constructor names the window's type, which cannot load here; the switch needs none of it
+            // the constructor names the window's type, which cannot load here
             ToolSetWPFViewModel Make() => (ToolSetWPFViewModel)RuntimeHelpers.GetUninitializedObject(typeof(ToolSetWPFViewModel));
             Make().IsOpen = true;
             var vm = Make();
