@@ -16,6 +16,7 @@ namespace Autodesk.Revit.DB
             AddParameter(BuiltInParameter.VIEW_DETAIL_LEVEL, "Detail Level", StorageType.Integer, 2);
             AddParameter(BuiltInParameter.MODEL_GRAPHICS_STYLE, "Visual Style", StorageType.Integer, 1);
             AddParameter(BuiltInParameter.VIEW_DISCIPLINE, "Discipline", StorageType.Integer, 1);
+            AddParameter(BuiltInParameter.VIEW_SCALE_PULLDOWN_METRIC, "View Scale", StorageType.Integer, 100);
         }
 
         public virtual ViewType ViewType => ViewType.Undefined;
@@ -69,7 +70,6 @@ namespace Autodesk.Revit.DB
 
     public partial class ViewSection : View
     {
-        protected ViewSection() { }
         public override ViewType ViewType => ViewType.Section;
     }
 
