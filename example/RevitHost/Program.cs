@@ -52,8 +52,16 @@ namespace RevitHost
                 }
             }
 
-            var type = typeof(CustomExternalCommand).Assembly.GetTypes()
-                .FirstOrDefault(t => t.Name == args[1] && typeof(IExternalCommand).IsAssignableFrom(t));
+            Type[] types;
+            try
+            {
+                types = typeof(CustomExternalCommand).Assembly.GetTypes();
+            }
+            catch (System.Reflection.ReflectionTypeLoadException e)
+            {
+                types = e.Types; // the WPF windows cannot load under mono
+            }
+            var type = types.FirstOrDefault(t => t != null && t.Name == args[1] && typeof(IExternalCommand).IsAssignableFrom(t));
             if (type == null)
             {
                 Console.WriteLine($"No command class {args[1]} in the add-in.");
