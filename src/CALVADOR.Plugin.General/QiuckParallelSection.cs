@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Windows;
 
@@ -17,6 +19,44 @@ namespace CALVADOR.Plugin.General
     {
         public QiuckParallelSection() { IsSingleThreadExecute = true; }
         protected override string ModuleCode => Author.Author.Authorize.codeGeneral;
+
+        public override Result CustomExecute(ExternalCommandData commandData, ref string message, ElementSet elements)
+        {
+            UIDocument uidoc = commandData.Application.ActiveUIDocument;
+            Document doc = uidoc.Document;
+            IList<Reference> references;
+            try
+            {
+                references = uidoc.Selection.PickObjects(ObjectType.Element, new ElementFilter_Line(), "请选择线性构件");
+            }
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+            {
+                return Result.Cancelled;
+            }
+            using (Transaction transaction = new Transaction(doc, "创建平行剖面"))
+            {
+                transaction.Start();
+                foreach (Reference reference in references)
+                {
+                    NewSection(doc, reference);
+                }
+                transaction.Commit();
+            }
+            return Result.Succeeded;
+        }
+
+        /// <summary>
+        /// 沿线性构件创建剖面：拾取点最近的边线，没有时用构件的定位线
+        /// </summary>
+        internal ViewSection NewSection(Document doc, Reference reference)
+        {
+            Element ele = doc.GetElement(reference);
+            Line line = GetLine(ele, reference.GlobalPoint, doc) ?? (ele.Location as LocationCurve).Curve as Line;
+            XYZ viewdir = line.Direction.CrossProduct(getNormal(line.Direction)).Normalize();
+            BoundingBoxXYZ box = GetSectionBox(viewdir, line.Evaluate(0.5, true), line.Length);
+            ElementId typeId = doc.TCollector<ViewFamilyType>().First(f => f.ViewFamily == ViewFamily.Section).Id;
+            return ViewSection.CreateSection(doc, typeId, box);
+        }
 
         private BoundingBoxXYZ GetSectionBox(XYZ viewdir, XYZ globalPoint, double len)
         {
