@@ -9,24 +9,6 @@ using System.Xml.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public class ModelPath
-    {
-        internal ModelPath(string path) { UserVisiblePath = path; }
-        internal string UserVisiblePath { get; }
-    }
-
-    public static class ModelPathUtils
-    {
-        public static string ConvertModelPathToUserVisiblePath(ModelPath path) => path.UserVisiblePath;
-    }
-
-    public class ExternalFileReference
-    {
-        private readonly string path;
-        internal ExternalFileReference(string path) { this.path = path; }
-        public ModelPath GetAbsolutePath() => new ModelPath(path);
-    }
-
     public class CADLinkType : ElementType
     {
         private string path = "";

@@ -18,7 +18,6 @@ namespace Autodesk.Revit.DB
             Definition = new ScheduleDefinition(this);
         }
 
-        public override ViewType ViewType => ViewType.Schedule;
         public ScheduleDefinition Definition { get; }
 
         internal override void Read(XElement x)
@@ -72,7 +71,6 @@ namespace Autodesk.Revit.DB
 
         public void RemoveField(int index)
         {
-            if (index < 0 || index >= fields.Count) throw new ArgumentOutOfRangeException(nameof(index));
             schedule.Changing();
             fields.RemoveAt(index);
         }
@@ -94,12 +92,8 @@ namespace Autodesk.Revit.DB
         {
             if (category != BuiltInCategory.INVALID) x.SetAttributeValue("of", category);
             foreach (var f in fields.Select(f => f.GetSchedulableField()))
-            {
-                var fx = new XElement("field");
-                if (f.ParameterId != ElementId.InvalidElementId) fx.SetAttributeValue("bip", (BuiltInParameter)f.ParameterId.IntegerValue);
-                fx.SetAttributeValue("name", f.Name);
-                x.Add(fx);
-            }
+                x.Add(new XElement("field", new XAttribute("name", f.Name),
+                    f.ParameterId == ElementId.InvalidElementId ? null : new XAttribute("bip", (BuiltInParameter)f.ParameterId.IntegerValue)));
         }
     }
 
@@ -123,22 +117,21 @@ namespace Autodesk.Revit.DB
 
     public class ScheduleFieldId
     {
-        public ScheduleFieldId(int id) { IntegerValue = id; }
+        internal ScheduleFieldId(int id) { IntegerValue = id; }
         public int IntegerValue { get; }
     }
 
     public class ScheduleField
     {
-        private readonly SchedulableField schedulableField;
-
-        internal ScheduleField(ScheduleFieldId id, SchedulableField schedulableField)
+        internal ScheduleField(ScheduleFieldId id, SchedulableField field)
         {
             FieldId = id;
-            this.schedulableField = schedulableField;
+            Field = field;
         }
 
         public ScheduleFieldId FieldId { get; }
-        public string ColumnHeading => schedulableField.Name;
-        public SchedulableField GetSchedulableField() => schedulableField;
+        internal SchedulableField Field { get; }
+        public string ColumnHeading => Field.Name;
+        public SchedulableField GetSchedulableField() => Field;
     }
 }

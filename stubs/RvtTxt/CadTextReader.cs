@@ -8,7 +8,7 @@ using System.IO;
 namespace RvtTxt
 {
     /// <summary>
-    /// CAD 中的一个文字
+    /// CAD 中的一个文字：内容、图层、插入点（毫米）
     /// </summary>
     public class CadText
     {
@@ -75,18 +75,9 @@ namespace RvtTxt
         private static double Number(string text) => double.Parse(text, CultureInfo.InvariantCulture);
 
         /// <summary>
-        /// 图形单位折合的毫米数
+        /// 图形单位（$INSUNITS：1 英寸、2 英尺、5 厘米、6 米）折合的毫米数
         /// </summary>
-        private static double Millimetres(string units)
-        {
-            switch (units)
-            {
-                case "1": return 25.4;
-                case "2": return 304.8;
-                case "5": return 10;
-                case "6": return 1000;
-                default: return 1;
-            }
-        }
+        private static double Millimetres(string units) =>
+            units == "1" ? 25.4 : units == "2" ? 304.8 : units == "5" ? 10 : units == "6" ? 1000 : 1;
     }
 }

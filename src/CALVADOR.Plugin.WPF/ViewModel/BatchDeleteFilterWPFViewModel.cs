@@ -34,14 +34,11 @@ namespace CALVADOR.Plugin.WPF.ViewModel
                 result = Items.Where(x => x.IsChecked).Select(x => x.Name).ToList();
                 Close();
             });
-            CancelCommand = new RelayCommand(Close);
         }
 
         public List<FilterData> Items { get; }
 
         public RelayCommand ConfirmCommand { get; }
-
-        public RelayCommand CancelCommand { get; }
 
         private void Close() => window?.Close();
     }

@@ -25,7 +25,7 @@ namespace CALVADOR.Plugin.Common.Revit.CAD
             // CAD 坐标为毫米，Revit 内部单位为英尺
             XYZ Place(CadText text) => transform.OfPoint(new XYZ(text.X, text.Y, text.Z) / 304.8);
             var texts = CadTextReader.Read(path);
-            var sample = texts.OrderBy(t => Math.Sqrt(Math.Pow(Place(t).X - point.X, 2) + Math.Pow(Place(t).Y - point.Y, 2)))
+            var sample = texts.OrderBy(t => new XYZ(Place(t).X - point.X, Place(t).Y - point.Y, 0).GetLength())
                              .FirstOrDefault() ?? throw new InvalidOperationException("CAD 中没有文字");
             var chosen = isSingle ? new List<CadText> { sample }
                 : isSameType ? texts.Where(t => t.Layer == sample.Layer).ToList()
