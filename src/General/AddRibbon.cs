@@ -41,7 +41,7 @@ public class AddRibbon : CustomExternalApplication
         #region DefindingConstants
 
         uiApp = (UIApplication)application.GetType().InvokeMember("m_uiapplication",
-            BindingFlags.Instance | BindingFlags.InvokeMethod | BindingFlags.NonPublic, Type.DefaultBinder,
+            BindingFlags.Instance | BindingFlags.GetField | BindingFlags.NonPublic, Type.DefaultBinder,
             application, null);
         var pluginType = PluginType.中核Tab;
         var video = FileHelper.GetHelpVideoUrl(pluginType);

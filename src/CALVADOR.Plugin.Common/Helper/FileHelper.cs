@@ -1,5 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Xml.Linq;
+using CALVADOR.Plugin.Common.Log;
 
 namespace CALVADOR.Plugin.Common.Helper
 {
@@ -35,5 +38,37 @@ namespace CALVADOR.Plugin.Common.Helper
         /// </summary>
         public static string GetCacheGeneral(Type type, string fileName) =>
             Path.Combine(GetAssemblyDirectory(), "Cache", PluginType.General.ToString(), type.Name, fileName);
+
+        /// <summary>
+        /// 帮助地址（插件目录 Settings/Plugin.xml 的 Help，各类型相同）
+        /// </summary>
+        public static string GetHelpVideoUrl(PluginType pluginType) => GetAddress("Help");
+
+        /// <summary>
+        /// 下载地址（Settings/Plugin.xml 的 Download）
+        /// </summary>
+        public static string GetDownloadUrl() => GetAddress("Download");
+
+        /// <summary>
+        /// 用系统默认程序打开地址
+        /// </summary>
+        public static void OpenAddress(string address)
+        {
+            ConsoleUtil.WriteLine("打开 " + address);
+            try
+            {
+                Process.Start(address);
+            }
+            catch (Exception ex)
+            {
+                ErrorLog.WritingErrorLog(ex);
+            }
+        }
+
+        private static string GetAddress(string name)
+        {
+            var value = (string)XDocument.Load(Path.Combine(GetAssemblyDirectory(), "Settings", "Plugin.xml")).Root.Element(name);
+            return Uri.TryCreate(value, UriKind.Absolute, out var uri) ? uri.AbsoluteUri : new Uri(Path.Combine(GetAssemblyDirectory(), value)).AbsoluteUri;
+        }
     }
 }
