@@ -104,7 +104,7 @@ namespace Autodesk.Revit.UI
 
         internal PushButton Create()
         {
-            var button = new PushButton(Name, Text, AssemblyName, ClassName) { ToolTip = ToolTip, LargeImage = LargeImage, Image = Image };
+            var button = new PushButton(this) { ItemText = Text, ToolTip = ToolTip };
             button.SetContextualHelp(Help);
             return button;
         }
@@ -123,16 +123,23 @@ namespace Autodesk.Revit.UI
 
     public class PushButton : RibbonItem
     {
-        internal PushButton(string name, string text, string assemblyName, string className) : base(name)
+        private readonly PushButtonData data;
+
+        internal PushButton(PushButtonData data) : base(data.Name) { this.data = data; }
+
+        public string AssemblyName => data.AssemblyName;
+        public string ClassName => data.ClassName;
+
+        public ImageSource LargeImage
         {
-            ItemText = text;
-            AssemblyName = assemblyName;
-            ClassName = className;
+            get => data.LargeImage;
+            set => data.LargeImage = value;
         }
 
-        public string AssemblyName { get; }
-        public string ClassName { get; }
-        public ImageSource LargeImage { get; set; }
-        public ImageSource Image { get; set; }
+        public ImageSource Image
+        {
+            get => data.Image;
+            set => data.Image = value;
+        }
     }
 }
