@@ -197,7 +197,7 @@ namespace Autodesk.Revit.DB
                 {
                     if (!elements.TryGetValue(kv.Key, out var e))
                     {
-                        e = Create(kv.Value);
+                        e = Instantiate(kv.Value);
                         elements[kv.Key] = e;
                     }
                     e.parameters.RemoveAll(p => p.getter == null);
@@ -256,7 +256,7 @@ namespace Autodesk.Revit.DB
             return x;
         }
 
-        private static Element Create(XElement x)
+        private static Element Instantiate(XElement x)
         {
             var type = typeof(Element).Assembly.GetType("Autodesk.Revit.DB." + x.Name.LocalName)
                        ?? throw new InvalidDataException($"Unknown element class <{x.Name.LocalName}> in the model file.");
@@ -280,7 +280,7 @@ namespace Autodesk.Revit.DB
             if (bg != null) app.RestoreBackground(new Color(byte.Parse(bg[0]), byte.Parse(bg[1]), byte.Parse(bg[2])));
             foreach (var x in root.Elements())
             {
-                var e = Create(x);
+                var e = Instantiate(x);
                 e.Document = doc;
                 e.Id = Xml.Id(x, "id");
                 doc.elements.Add(e.Id.IntegerValue, e);
@@ -296,7 +296,7 @@ namespace Autodesk.Revit.DB
         #endregion
     }
 
-    public class Transaction : IDisposable
+    public partial class Transaction : IDisposable
     {
         private readonly Document document;
         private string name;

@@ -357,7 +357,7 @@ namespace Autodesk.Revit.DB
         public XYZ Point
         {
             get => point;
-            set { Owner.Changing(); point = value; }
+            set { Owner.Changing(); var by = value - point; point = value; Owner.Moved(by); }
         }
     }
 
@@ -375,7 +375,7 @@ namespace Autodesk.Revit.DB
 
     public abstract class GeometryObject { }
 
-    public abstract class Curve : GeometryObject
+    public abstract partial class Curve : GeometryObject
     {
         public abstract XYZ GetEndPoint(int index);
         public abstract double Length { get; }
