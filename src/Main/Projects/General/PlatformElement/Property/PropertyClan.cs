@@ -5,7 +5,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using CALVADOR.Plugin.Common.Log;
 using CALVADOR.Plugin.Contracts.Revit;
-using CALVADOR.Plugin.Interfaces.UserAuthorizationInterface;
 using CALVADOR.Plugin.WPF.View.FamilyProperty;
 using CALVADOR.Plugin.WPF.ViewModel;
 
