@@ -33,9 +33,9 @@ namespace CALVADOR.Plugin.General
     [Transaction(TransactionMode.Manual)]
     public class FloatingAxisSymbol : CustomExternalCommand
     {
-        private static RevitEventHandler revitEvent;
+        private static RevitEventHandler revitEvent = new RevitEventHandler();
         private ScreenClientPointUtils revitPointUtils;
-        private static List<FloatingAxisSymbolWPF> lstFloatingAxisSymbol;
+        private static List<FloatingAxisSymbolWPF> lstFloatingAxisSymbol = new List<FloatingAxisSymbolWPF>();
         static UIApplication uiApp;
 
         private static EventHandler<IdlingEventArgs> idling;
@@ -44,8 +44,8 @@ namespace CALVADOR.Plugin.General
         /// </summary>
         static EventHandler<DocumentChangedEventArgs> documentChanged;
 
-        static EventHandler myTimerCallback;
-        static Timer myTimer;
+        static EventHandler myTimerCallback = UpdateFloatingAxisSymbols;
+        static Timer myTimer = new Timer();
         static int interval = 1000;
 
         private static bool isClose = false;
