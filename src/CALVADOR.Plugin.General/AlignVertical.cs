@@ -6,7 +6,6 @@ using CALVADOR.Plugin.Common;
 using CALVADOR.Plugin.Common.Log;
 using CALVADOR.Plugin.Common.WPF;
 using CALVADOR.Plugin.Contracts.Revit;
-using CALVADOR.Plugin.WPF.Entities;
 using CALVADOR.Plugin.WPF.View;
 using System;
 using System.Collections.Generic;
