@@ -138,7 +138,7 @@ namespace Autodesk.Revit.DB
 
         protected ViewSection()
         {
-            Bind(BuiltInParameter.VIEW_TEMPLATE, "View Template", StorageType.ElementId, () => ViewTemplateId, v => ViewTemplateId = (ElementId)v);
+            Bind(BuiltInParameter.VIEW_TEMPLATE_FOR_SCHEDULE, "View Template", StorageType.ElementId, () => ViewTemplateId, v => ViewTemplateId = (ElementId)v);
             Bind(BuiltInParameter.VIEWER_BOUND_OFFSET_FAR, "Far Clip Offset", StorageType.Double, () => box.Max.Z - box.Min.Z,
                 v => box.Max = new XYZ(box.Max.X, box.Max.Y, box.Min.Z + (double)v));
             AddParameter(BuiltInParameter.VIEWER_BOUND_FAR_CLIPPING, "Far Clipping", StorageType.Integer, 1);

@@ -16,7 +16,7 @@ namespace Autodesk.Revit.DB
             AddParameter(BuiltInParameter.VIEW_DETAIL_LEVEL, "Detail Level", StorageType.Integer, 2);
             AddParameter(BuiltInParameter.MODEL_GRAPHICS_STYLE, "Visual Style", StorageType.Integer, 1);
             AddParameter(BuiltInParameter.VIEW_DISCIPLINE, "Discipline", StorageType.Integer, 1);
-            AddParameter(BuiltInParameter.VIEW_SCALE_PULLDOWN_METRIC, "View Scale", StorageType.Integer, 100);
+            AddParameter(BuiltInParameter.VIEW_SCALE, "View Scale", StorageType.Integer, 100);
         }
 
         public virtual ViewType ViewType => ViewType.Undefined;
