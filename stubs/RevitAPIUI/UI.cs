@@ -63,6 +63,7 @@ namespace Autodesk.Revit.UI
         /// <summary>Stand-in only: what Revit does when it goes idle — runs the raised external events, then Idling.</summary>
         public void RunIdle()
         {
+            posted = null; // Revit ran the posted command when control came back to it
             for (var round = 0; round < 10; round++)
             {
                 var ran = ExternalEvent.RunPending(this);

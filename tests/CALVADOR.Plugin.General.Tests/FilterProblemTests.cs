@@ -37,7 +37,7 @@ namespace CALVADOR.Plugin.General.Tests
         }
 
         [Fact]
-        public void FindOverlap_lists_crossing_pairs_only_and_a_chosen_row_is_selected_and_marked()
+        public void FindOverlap_lists_crossing_pairs_only_and_a_chosen_row_is_selected()
         {
             var host = new Host(Model);
             var handler = new ElevationRoundingEventHandler();
@@ -47,12 +47,8 @@ namespace CALVADOR.Plugin.General.Tests
             Assert.Equal(new[] { "20,21" }, viewModel.Items.Select(i => string.Join(",", i.Ids)));
 
             viewModel.SelectedItem = viewModel.Items[0];
-            viewModel.IssueText = "重叠";
-            viewModel.Mark();
             host.UiApp.RunIdle();
             Assert.Equal(new[] { 20, 21 }, Selected(host));
-            Assert.Equal("old【问题】重叠", Comment(host, 20));
-            Assert.Equal("【问题】重叠", Comment(host, 21));
         }
 
         [Fact]

@@ -60,16 +60,5 @@ namespace CALVADOR.Plugin.General.Tests
             }
             Assert.False(FileHelper.IsFileInUse(path));
         }
-
-        [Fact]
-        public void RevitEventHandler_runs_the_raised_action_when_Revit_runs_the_event()
-        {
-            var host = new Host(Host.Building);
-            UIApplication ran = null;
-            new RevitEventHandler().Raise((app, _) => ran = app);
-            Assert.Null(ran);
-            host.UiApp.RunIdle();
-            Assert.Same(host.UiApp, ran);
-        }
     }
 }

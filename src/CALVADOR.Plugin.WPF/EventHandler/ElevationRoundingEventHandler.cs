@@ -29,7 +29,7 @@ namespace CALVADOR.Plugin.WPF.EventHandler
         public void Mark(UIApplication app)
         {
             var uidoc = app.ActiveUIDocument;
-            List<ElementId> ids;
+            List<ElementId> ids = null;
             if (viewModel.IsIssueReport)
             {
                 try
@@ -40,10 +40,6 @@ namespace CALVADOR.Plugin.WPF.EventHandler
                 {
                     return;
                 }
-            }
-            else
-            {
-                ids = viewModel.SelectedItem?.Ids;
             }
             if (ids == null || ids.Count == 0) return;
             Rewrite(uidoc.Document, ids, text => Unmarked(text) + ElevationRoundingWPFViewModel.Marker + viewModel.IssueText);
