@@ -1,7 +1,6 @@
 // Stand-in for Autodesk's AdWindows.dll (not Revit): the ribbon's tabs, Revit's own and those
 // that add-ins create, with their visibility and the active tab.
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Autodesk.Windows
 {
@@ -22,8 +21,6 @@ namespace Autodesk.Windows
         public List<RibbonTab> Tabs { get; } = new List<RibbonTab>();
 
         public RibbonTab ActiveTab { get; set; }
-
-        public RibbonTab FindTab(string id) => Tabs.FirstOrDefault(t => t.Id == id);
     }
 
     public class RibbonTab

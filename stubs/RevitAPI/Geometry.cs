@@ -115,7 +115,7 @@ namespace Autodesk.Revit.DB
 
         public IList<CurveLoop> GetCropShape()
         {
-            var b = view.box;
+            var b = view.cropBox;
             var corners = new[] { b.Min, new XYZ(b.Max.X, b.Min.Y, b.Min.Z), new XYZ(b.Max.X, b.Max.Y, b.Min.Z), new XYZ(b.Min.X, b.Max.Y, b.Min.Z) }.Select(b.Transform.OfPoint).ToList();
             var loop = new CurveLoop();
             for (var i = 0; i < 4; i++) loop.Append(Line.CreateBound(corners[i], corners[(i + 1) % 4]));
@@ -124,7 +124,7 @@ namespace Autodesk.Revit.DB
 
         public void SetCropShape(CurveLoop boundary)
         {
-            var b = view.box;
+            var b = view.cropBox;
             var local = boundary.Select(c => b.Transform.Inverse.OfPoint(c.GetEndPoint(0))).ToList();
             view.Changing();
             b.Min = new XYZ(local.Min(p => p.X), local.Min(p => p.Y), b.Min.Z);
@@ -134,13 +134,13 @@ namespace Autodesk.Revit.DB
 
     public partial class ViewSection
     {
-        internal BoundingBoxXYZ box = new BoundingBoxXYZ();
+        internal BoundingBoxXYZ cropBox = new BoundingBoxXYZ();
 
         protected ViewSection()
         {
             Bind(BuiltInParameter.VIEW_TEMPLATE_FOR_SCHEDULE, "View Template", StorageType.ElementId, () => ViewTemplateId, v => ViewTemplateId = (ElementId)v);
-            Bind(BuiltInParameter.VIEWER_BOUND_OFFSET_FAR, "Far Clip Offset", StorageType.Double, () => box.Max.Z - box.Min.Z,
-                v => box.Max = new XYZ(box.Max.X, box.Max.Y, box.Min.Z + (double)v));
+            Bind(BuiltInParameter.VIEWER_BOUND_OFFSET_FAR, "Far Clip Offset", StorageType.Double, () => cropBox.Max.Z - cropBox.Min.Z,
+                v => cropBox.Max = new XYZ(cropBox.Max.X, cropBox.Max.Y, cropBox.Min.Z + (double)v));
             AddParameter(BuiltInParameter.VIEWER_BOUND_FAR_CLIPPING, "Far Clipping", StorageType.Integer, 1);
             AddParameter(BuiltInParameter.SECTION_COARSER_SCALE_PULLDOWN_METRIC, "Hide at scales coarser than", StorageType.Integer, 5000);
         }
@@ -152,7 +152,7 @@ namespace Autodesk.Revit.DB
             viewer.category = BuiltInCategory.OST_Sections;
             var view = Create<ViewSection>(document, viewFamilyTypeId, ViewFamily.Section);
             var t = sectionBox.Transform;
-            view.box = Box(sectionBox.Min, sectionBox.Max, new[] { t.Origin, t.BasisX, t.BasisY, t.BasisZ });
+            view.cropBox = Box(sectionBox.Min, sectionBox.Max, new[] { t.Origin, t.BasisX, t.BasisY, t.BasisZ });
             viewer.Name = view.Name;
             return view;
         }
@@ -164,14 +164,14 @@ namespace Autodesk.Revit.DB
         {
             base.Read(x);
             var s = x.Element("sectionBox");
-            if (s != null) box = Box(XYZ.Parse((string)s.Attribute("min")), XYZ.Parse((string)s.Attribute("max")), ((string)s.Attribute("transform")).Split(';').Select(XYZ.Parse).ToArray());
+            if (s != null) cropBox = Box(XYZ.Parse((string)s.Attribute("min")), XYZ.Parse((string)s.Attribute("max")), ((string)s.Attribute("transform")).Split(';').Select(XYZ.Parse).ToArray());
         }
 
         internal override void Write(XElement x)
         {
             base.Write(x);
-            var t = box.Transform;
-            x.Add(new XElement("sectionBox", new XAttribute("min", box.Min), new XAttribute("max", box.Max), new XAttribute("transform", string.Join(";", t.Origin, t.BasisX, t.BasisY, t.BasisZ))));
+            var t = cropBox.Transform;
+            x.Add(new XElement("sectionBox", new XAttribute("min", cropBox.Min), new XAttribute("max", cropBox.Max), new XAttribute("transform", string.Join(";", t.Origin, t.BasisX, t.BasisY, t.BasisZ))));
         }
     }
 }

@@ -65,14 +65,9 @@ namespace Autodesk.Revit.UI
             return item;
         }
 
-        public IList<RibbonItem> AddStackedItems(RibbonItemData item1, RibbonItemData item2) => AddStacked(item1, item2);
-
-        public IList<RibbonItem> AddStackedItems(RibbonItemData item1, RibbonItemData item2, RibbonItemData item3) => AddStacked(item1, item2, item3);
-
-        private IList<RibbonItem> AddStacked(params RibbonItemData[] data)
+        public IList<RibbonItem> AddStackedItems(RibbonItemData item1, RibbonItemData item2, RibbonItemData item3)
         {
-            var stacked = data.Select(d => (RibbonItem)((PushButtonData)d).Create()).ToList();
-            stacked.ForEach(i => i.IsStacked = true);
+            var stacked = new[] { item1, item2, item3 }.Select(d => (RibbonItem)((PushButtonData)d).Create()).ToList();
             items.AddRange(stacked);
             return stacked;
         }
@@ -116,9 +111,9 @@ namespace Autodesk.Revit.UI
         public string Name { get; }
         public string ItemText { get; set; }
         public string ToolTip { get; set; }
-        public bool IsStacked { get; internal set; }
-        public ContextualHelp ContextualHelp { get; private set; }
-        public void SetContextualHelp(ContextualHelp help) => ContextualHelp = help;
+        private ContextualHelp help;
+        public ContextualHelp GetContextualHelp() => help;
+        public void SetContextualHelp(ContextualHelp help) => this.help = help;
     }
 
     public class PushButton : RibbonItem
@@ -130,16 +125,7 @@ namespace Autodesk.Revit.UI
         public string AssemblyName => data.AssemblyName;
         public string ClassName => data.ClassName;
 
-        public ImageSource LargeImage
-        {
-            get => data.LargeImage;
-            set => data.LargeImage = value;
-        }
-
-        public ImageSource Image
-        {
-            get => data.Image;
-            set => data.Image = value;
-        }
+        public ImageSource LargeImage => data.LargeImage;
+        public ImageSource Image => data.Image;
     }
 }

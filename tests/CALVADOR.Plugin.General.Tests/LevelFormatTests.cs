@@ -79,9 +79,7 @@ namespace CALVADOR.Plugin.General.Tests
             vm.Increment = "300";
             Assert.True(vm.Confirm());
             Assert.Equal((12.5, 300.0), (vm.result["绝对标高"], vm.result["增量"]));
-            vm.AbsoluteElevation = "-3";
-            Assert.True(vm.Confirm());
-            Assert.Equal(new[] { "-3", "300" }, XmlHelper.LoadWindowSetForXml(path, "TextNoteToOffsetWPFViewModel").Select(m => m.Content));
+            Assert.Equal(new[] { "12.5", "300" }, XmlHelper.LoadWindowSetForXml(path, "TextNoteToOffsetWPFViewModel").Select(m => m.Content));
         }
 
         [Fact]

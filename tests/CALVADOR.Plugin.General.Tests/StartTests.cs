@@ -28,15 +28,16 @@ namespace CALVADOR.Plugin.General.Tests
             {
                 panel.CreateButtons(text: "局部三维", tooltip: "", typeof(Local3D), null),
                 panel.CreateButtons(text: "关于我们", tooltip: "", typeof(AboutUs), null),
+                panel.CreateButtons(text: "授权管理", tooltip: "", typeof(AuthorManage), null),
             });
 
             Assert.Contains(ComponentManager.Ribbon.Tabs, t => t.AutomationName == "RibbonTest");
             Assert.Equal("格式", application.GetRibbonPanels("RibbonTest").Single().Name);
             Assert.Equal(typeof(BackgroundSwitch).FullName, helped.ClassName);
-            Assert.Equal("help", helped.ContextualHelp.HelpPath);
-            Assert.Equal(new[] { typeof(Local3D).FullName, typeof(AboutUs).FullName }, stacked.Cast<PushButton>().Select(b => b.ClassName));
-            Assert.All(stacked, b => Assert.True(b.IsStacked));
-            Assert.Equal(3, panel.RibbonPanel.GetItems().Count);
+            Assert.Equal("help", helped.GetContextualHelp().HelpPath);
+            Assert.Equal(new[] { typeof(Local3D).FullName, typeof(AboutUs).FullName, typeof(AuthorManage).FullName },
+                stacked.Cast<PushButton>().Select(b => b.ClassName));
+            Assert.Equal(4, panel.RibbonPanel.GetItems().Count);
         }
 
         [Fact]

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media;
 using Autodesk.Revit.UI;
-using Autodesk.Windows;
 
 namespace CALVADOR.Plugin.Common.Revit.Ribbon
 {
@@ -20,12 +19,11 @@ namespace CALVADOR.Plugin.Common.Revit.Ribbon
         }
 
         /// <summary>
-        /// 创建选项卡；text 不为空时作为选项卡标题
+        /// 创建选项卡
         /// </summary>
         public CustomTab Tab(string name, string text)
         {
             application.CreateRibbonTab(name);
-            if (!string.IsNullOrEmpty(text)) ComponentManager.Ribbon.FindTab(name).Title = text;
             return new CustomTab(application, name);
         }
     }
@@ -62,12 +60,8 @@ namespace CALVADOR.Plugin.Common.Revit.Ribbon
         /// <summary>
         /// 为命令类创建按钮
         /// </summary>
-        public PushButton CreateButton(string text, string tooltip, Type commandType, Action<PushButton> action)
-        {
-            var button = (PushButton)RibbonPanel.AddItem(CreateButtons(text, tooltip, commandType, null));
-            action?.Invoke(button);
-            return button;
-        }
+        public PushButton CreateButton(string text, string tooltip, Type commandType, Action<PushButtonData> action) =>
+            (PushButton)RibbonPanel.AddItem(CreateButtons(text, tooltip, commandType, action));
 
         /// <summary>
         /// 为命令类创建按钮数据，用于叠放
@@ -80,32 +74,14 @@ namespace CALVADOR.Plugin.Common.Revit.Ribbon
         }
 
         /// <summary>
-        /// 叠放两个或三个按钮
+        /// 叠放三个按钮
         /// </summary>
         public IList<RibbonItem> CreateStackedItemse(List<RibbonItemData> items) =>
-            items.Count == 2 ? RibbonPanel.AddStackedItems(items[0], items[1]) : RibbonPanel.AddStackedItems(items[0], items[1], items[2]);
+            RibbonPanel.AddStackedItems(items[0], items[1], items[2]);
     }
 
     public static class RibbonButtonExtension
     {
-        public static PushButton SetLargeImage(this PushButton button, ImageSource image)
-        {
-            button.LargeImage = image;
-            return button;
-        }
-
-        public static PushButton SetSmallImage(this PushButton button, ImageSource image)
-        {
-            button.Image = image;
-            return button;
-        }
-
-        public static PushButton SetContextualHelp(this PushButton button, ContextualHelpType type, string path)
-        {
-            button.SetContextualHelp(new ContextualHelp(type, path));
-            return button;
-        }
-
         public static PushButtonData SetLargeImage(this PushButtonData data, ImageSource image)
         {
             data.LargeImage = image;
