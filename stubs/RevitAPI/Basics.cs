@@ -34,19 +34,16 @@ namespace Autodesk.Revit.Exceptions
 
 namespace Autodesk.Revit.DB
 {
-    public class ElementId : IEquatable<ElementId>, IComparable<ElementId>
+    public class ElementId : IEquatable<ElementId>
     {
         public static readonly ElementId InvalidElementId = new ElementId(-1);
         public ElementId(int id) { IntegerValue = id; }
-        public ElementId(long id) { IntegerValue = (int)id; }
         public ElementId(BuiltInCategory category) { IntegerValue = (int)category; }
         public ElementId(BuiltInParameter parameter) { IntegerValue = (int)parameter; }
         public int IntegerValue { get; }
-        public long Value => IntegerValue;
         public bool Equals(ElementId other) => other is not null && other.IntegerValue == IntegerValue;
         public override bool Equals(object obj) => Equals(obj as ElementId);
         public override int GetHashCode() => IntegerValue;
-        public int CompareTo(ElementId other) => IntegerValue.CompareTo(other.IntegerValue);
         public override string ToString() => IntegerValue.ToString(CultureInfo.InvariantCulture);
         public static bool operator ==(ElementId a, ElementId b) => a is null ? b is null : a.Equals(b);
         public static bool operator !=(ElementId a, ElementId b) => !(a == b);
@@ -69,10 +66,6 @@ namespace Autodesk.Revit.DB
         public double DotProduct(XYZ o) => X * o.X + Y * o.Y + Z * o.Z;
         public XYZ CrossProduct(XYZ o) => new XYZ(Y * o.Z - Z * o.Y, Z * o.X - X * o.Z, X * o.Y - Y * o.X);
         public double DistanceTo(XYZ o) => (this - o).GetLength();
-        public XYZ Add(XYZ o) => this + o;
-        public XYZ Subtract(XYZ o) => this - o;
-        public XYZ Multiply(double f) => this * f;
-        public XYZ Negate() => -this;
         public bool IsAlmostEqualTo(XYZ o) => DistanceTo(o) < 1e-9;
         public bool IsAlmostEqualTo(XYZ o, double tolerance) => DistanceTo(o) < tolerance;
         public static XYZ operator +(XYZ a, XYZ b) => new XYZ(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
@@ -120,10 +113,8 @@ namespace Autodesk.Revit.DB
         public XYZ BasisX { get; set; } = XYZ.BasisX;
         public XYZ BasisY { get; set; } = XYZ.BasisY;
         public XYZ BasisZ { get; set; } = XYZ.BasisZ;
-        public bool IsIdentity => Origin.IsAlmostEqualTo(XYZ.Zero) && BasisX.IsAlmostEqualTo(XYZ.BasisX) && BasisY.IsAlmostEqualTo(XYZ.BasisY) && BasisZ.IsAlmostEqualTo(XYZ.BasisZ);
         public XYZ OfVector(XYZ v) => BasisX * v.X + BasisY * v.Y + BasisZ * v.Z;
         public XYZ OfPoint(XYZ p) => Origin + OfVector(p);
-        public static Transform CreateTranslation(XYZ v) => new Transform { Origin = v };
         public Transform Inverse
         {
             get

@@ -28,9 +28,6 @@ namespace Autodesk.Revit.ApplicationServices
     {
         private Autodesk.Revit.DB.Color background = new Autodesk.Revit.DB.Color(255, 255, 255);
 
-        public string VersionNumber => "2024";
-        public string VersionName => "Autodesk Revit 2024 (stand-in)";
-
         public Autodesk.Revit.DB.Color BackgroundColor
         {
             get => background;
@@ -57,20 +54,16 @@ namespace Autodesk.Revit.DB.Events
     public class DocumentChangedEventArgs : EventArgs
     {
         private readonly Document document;
-        private readonly ICollection<ElementId> added, modified, deleted;
+        private readonly ICollection<ElementId> added;
 
-        internal DocumentChangedEventArgs(Document document, ICollection<ElementId> added, ICollection<ElementId> modified, ICollection<ElementId> deleted)
+        internal DocumentChangedEventArgs(Document document, ICollection<ElementId> added)
         {
             this.document = document;
             this.added = added;
-            this.modified = modified;
-            this.deleted = deleted;
         }
 
         public Document GetDocument() => document;
         public ICollection<ElementId> GetAddedElementIds() => added;
-        public ICollection<ElementId> GetModifiedElementIds() => modified;
-        public ICollection<ElementId> GetDeletedElementIds() => deleted;
     }
 }
 
@@ -123,7 +116,6 @@ namespace Autodesk.Revit.DB
         public Settings Settings { get; }
         public string PathName { get; private set; } = "";
         public string Title => Path.GetFileNameWithoutExtension(PathName);
-        public bool IsModifiable => openTransaction != null;
         public bool IsModified { get; private set; }
         public View ActiveView => GetElement(activeViewId) as View;
 
@@ -312,8 +304,6 @@ namespace Autodesk.Revit.DB
 
         public string GetName() => name;
         public TransactionStatus GetStatus() => status;
-        public bool HasStarted() => status == TransactionStatus.Started;
-        public bool HasEnded() => status == TransactionStatus.Committed || status == TransactionStatus.RolledBack;
 
         public TransactionStatus Start(string transactionName)
         {
@@ -335,11 +325,8 @@ namespace Autodesk.Revit.DB
             var log = End();
             Journal.Write($"Transaction \"{name}\" committed: {document.Describe(log)}");
             if (document.logs.Count > 0) document.logs.Peek().Merge(log);
-            var touched = log.Touched.Select(i => new ElementId(i)).ToList();
             document.Application.OnDocumentChanged(new DocumentChangedEventArgs(document,
-                touched.Where(i => log.Added.Contains(i.IntegerValue) && document.GetElement(i) != null).ToList(),
-                touched.Where(i => !log.Added.Contains(i.IntegerValue) && document.GetElement(i) != null).ToList(),
-                touched.Where(i => !log.Added.Contains(i.IntegerValue) && document.GetElement(i) == null).ToList()));
+                log.Added.Where(i => document.GetElement(new ElementId(i)) != null).Select(i => new ElementId(i)).ToList()));
             return status = TransactionStatus.Committed;
         }
 
@@ -378,7 +365,6 @@ namespace Autodesk.Revit.DB
         }
 
         public TransactionStatus GetStatus() => status;
-        public bool HasStarted() => status == TransactionStatus.Started;
 
         public TransactionStatus Start()
         {
@@ -479,8 +465,6 @@ namespace Autodesk.Revit.DB
         public IList<Element> ToElements() => items.ToList();
         public ICollection<ElementId> ToElementIds() => items.Select(e => e.Id).ToList();
         public Element FirstElement() => items.FirstOrDefault();
-        public ElementId FirstElementId() => items.FirstOrDefault()?.Id ?? ElementId.InvalidElementId;
-        public int GetElementCount() => items.Count();
         public IEnumerator<Element> GetEnumerator() => items.GetEnumerator();
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }

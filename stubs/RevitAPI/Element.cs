@@ -24,7 +24,6 @@ namespace Autodesk.Revit.DB
 
         public Document Document { get; internal set; }
         public ElementId Id { get; internal set; } = ElementId.InvalidElementId;
-        public bool IsValidObject => Document != null && Document.elements.ContainsKey(Id.IntegerValue);
 
         public virtual string Name
         {
@@ -74,8 +73,6 @@ namespace Autodesk.Revit.DB
             parameters.FirstOrDefault(p => p.bip == parameterId && p.bip != BuiltInParameter.INVALID);
 
         public Parameter LookupParameter(string name) => parameters.FirstOrDefault(p => p.Definition.Name == name);
-
-        public IList<Parameter> GetParameters(string name) => parameters.Where(p => p.Definition.Name == name).ToList();
 
         /// <summary>Records the coming change with the document (throws outside a transaction).</summary>
         internal void Changing() => Document?.Changing(this);
@@ -188,8 +185,6 @@ namespace Autodesk.Revit.DB
 
     public class ParameterSet : List<Parameter>
     {
-        public int Size => Count;
-        public bool IsEmpty => Count == 0;
     }
 
     public partial class Parameter
@@ -241,7 +236,7 @@ namespace Autodesk.Revit.DB
         }
 
         public bool Set(double v) => StorageType == StorageType.Double && Store(v);
-        public bool Set(int v) => StorageType == StorageType.Integer ? Store(v) : StorageType == StorageType.Double && Store((double)v);
+        public bool Set(int v) => StorageType == StorageType.Integer && Store(v);
         public bool Set(string v) => StorageType == StorageType.String && Store(v);
         public bool Set(ElementId v) => StorageType == StorageType.ElementId && Store(v);
 
@@ -329,7 +324,6 @@ namespace Autodesk.Revit.DB
             list = Table.Select(t => new Category(document, t.Item1, t.Item2, t.Item3)).ToList();
         }
 
-        public int Size => list.Count;
         public Category get_Item(BuiltInCategory category) => list.FirstOrDefault(c => c.BuiltInCategory == category);
         public Category get_Item(string name) => list.FirstOrDefault(c => c.Name == name);
         public IEnumerator<Category> GetEnumerator() => list.GetEnumerator();

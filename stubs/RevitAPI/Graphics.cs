@@ -96,8 +96,6 @@ namespace Autodesk.Revit.DB
             categoryOverrides[(BuiltInCategory)categoryId.IntegerValue] = Copy(settings);
         }
 
-        public OverrideGraphicSettings GetCategoryOverrides(ElementId categoryId) =>
-            categoryOverrides.TryGetValue((BuiltInCategory)categoryId.IntegerValue, out var o) ? Copy(o) : new OverrideGraphicSettings();
 
         private static OverrideGraphicSettings Copy(OverrideGraphicSettings o)
         {

@@ -97,7 +97,6 @@ namespace Autodesk.Revit.DB
         protected View3D() { }
 
         public override ViewType ViewType => ViewType.ThreeD;
-        public bool IsSectionBoxActive => sectionBox != null;
 
         public static View3D CreateIsometric(Document document, ElementId viewFamilyTypeId) =>
             Create<View3D>(document, viewFamilyTypeId, ViewFamily.ThreeDimensional);

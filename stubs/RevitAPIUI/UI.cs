@@ -33,8 +33,6 @@ namespace Autodesk.Revit.UI
     {
         public ExternalCommandData(UIApplication application) { Application = application; }
         public UIApplication Application { get; set; }
-        public IDictionary<string, string> JournalData { get; set; } = new Dictionary<string, string>();
-        public View View => Application?.ActiveUIDocument?.ActiveView;
     }
 
     public partial class UIControlledApplication
@@ -172,8 +170,6 @@ namespace Autodesk.Revit.UI
             }
             return ran;
         }
-
-        public void Dispose() { }
     }
 
     public enum ExternalEventRequest { Accepted = 0, Pending = 1, Denied = 2, TimedOut = 3 }

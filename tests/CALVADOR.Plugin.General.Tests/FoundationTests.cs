@@ -10,7 +10,9 @@ namespace CALVADOR.Plugin.General.Tests
         public void BackgroundSwitch_turns_white_to_black_and_back()
         {
             var host = new Host(Host.Building);
-            Assert.Equal(Result.Succeeded, host.Run(new BackgroundSwitch()));
+            var command = new BackgroundSwitch();
+            Assert.Equal(Result.Succeeded, host.Run(command));
+            Assert.False(command.IsAuthor); // the licence server refuses, and the command runs all the same
             Assert.Equal(new Color(0, 0, 0), host.UiApp.Application.BackgroundColor);
             Assert.Equal(Result.Succeeded, host.Run(new BackgroundSwitch()));
             Assert.Equal(new Color(255, 255, 255), host.UiApp.Application.BackgroundColor);
@@ -49,14 +51,6 @@ namespace CALVADOR.Plugin.General.Tests
             var host = new Host(Host.Building);
             Assert.Equal(Result.Failed, host.Run(new Local3D()));
             Assert.DoesNotContain(new FilteredElementCollector(host.Doc).OfClass(typeof(View3D)), v => v.Name == "3D_ZH");
-        }
-
-        [Fact]
-        public void The_licence_check_refuses_a_command_with_a_module_code()
-        {
-            var command = new BackgroundSwitch();
-            new Host(Host.Building).Run(command);
-            Assert.False(command.IsAuthor);
         }
     }
 }
