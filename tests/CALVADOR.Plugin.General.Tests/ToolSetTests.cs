@@ -79,7 +79,7 @@ namespace CALVADOR.Plugin.General.Tests
             var handler = new ElementColoringEventHandler(host.UiApp);
             var vm = handler.viewModel = new ElementColoringWPFViewModel(handler)
             {
-                ChooseColor = 7, ElementColor = new Color(1, 2, 3), IsLucency = true, OpaqueText = "40",
+                ChooseColor = 7, ElementColor = new Color(1, 2, 3), IsLucency = true, OpaqueText = "40", ContentColor = 2, Contentlocation = 3,
             };
             var wall = new ElementId(20);
             OverrideGraphicSettings Apply(bool select)
@@ -93,8 +93,9 @@ namespace CALVADOR.Plugin.General.Tests
             Assert.Equal((new Color(1, 2, 3), 15, 40), (over.SurfaceForegroundPatternColor, over.CutBackgroundPatternId.IntegerValue, over.Transparency));
             Assert.Empty(host.UiDoc.Selection.GetElementIds());
             var saved = XmlHelper.LoadWindowSetForXml(path, Authorize.codeGeneral);
-            Assert.Equal(new[] { "1-2-3", "7", "40", "True", "#010203" }, new[] { ConfigStr.COLOR, nameof(vm.ChooseColor),
-                nameof(vm.OpaqueText), nameof(vm.IsLucency), "ButtonBackGroundColor" }.Select(n => ExtendCache.ContentValue(saved, n)));
+            Assert.Equal(new[] { "1-2-3", "7", "40", "True", "#010203", "2", "2", "3", "3" }, new[] { ConfigStr.COLOR, nameof(vm.ChooseColor),
+                nameof(vm.OpaqueText), nameof(vm.IsLucency), "ButtonBackGroundColor", nameof(vm.ContentColor), ConfigStr.COLORING,
+                nameof(vm.Contentlocation), ConfigStr.Location }.Select(n => ExtendCache.ContentValue(saved, n)));
 
             // a transparency out of range changes nothing; a preset colour; then restore
             vm.OpaqueText = "150";
