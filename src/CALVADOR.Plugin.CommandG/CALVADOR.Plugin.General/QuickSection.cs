@@ -43,7 +43,7 @@ public class QuickSection : CustomExternalCommand
             WPFUtil.TopLeftWindow(view, uiDocument);
             var viewEvent = new QuickSectionEventHandler();
             var doc = uiDocument.Document;
-            var viewNames = doc.TCollector<View>().Where(w => w.IsTemplate == false).Select(s => s.Name).ToList();
+            var viewNames = doc.TCollector<View>().Where(w => w.IsTemplate).Select(s => s.Name).ToList();
             var viewModel = new QuickSectionWPFViewModel(viewEvent,viewNames);
             viewModel.Window = view;
             viewEvent.viewModel = viewModel;
