@@ -51,7 +51,8 @@ namespace CALVADOR.Plugin.General
         internal ViewSection NewSection(Document doc, Reference reference)
         {
             Element ele = doc.GetElement(reference);
-            Line line = GetLine(ele, reference.GlobalPoint, doc) ?? (ele.Location as LocationCurve).Curve as Line;
+            Curve curve = (ele.Location as LocationCurve).Curve;
+            Line line = GetLine(ele, reference.GlobalPoint, doc) ?? curve as Line ?? Line.CreateBound(curve.GetEndPoint(0), curve.GetEndPoint(1));
             XYZ viewdir = line.Direction.CrossProduct(getNormal(line.Direction)).Normalize();
             BoundingBoxXYZ box = GetSectionBox(viewdir, line.Evaluate(0.5, true), line.Length);
             ElementId typeId = doc.TCollector<ViewFamilyType>().First(f => f.ViewFamily == ViewFamily.Section).Id;
@@ -181,13 +182,13 @@ namespace CALVADOR.Plugin.General
                         {
                             var l = j.AsCurve() as Line;
                             double len = l.GetEndPoint(0).Y;
-                            bool isParallel = len.ToString() != (len = l.GetEndPoint(1).Y).ToString()
+                            bool isParallel = Math.Abs(len - (len = l.GetEndPoint(1).Y)) > 1e-6
                                 ? false
                                 : true;
                             if (!isParallel)
                             {
                                 len = l.GetEndPoint(0).Z;
-                                isParallel = len.ToString() != (len = l.GetEndPoint(1).Z).ToString()
+                                isParallel = Math.Abs(len - (len = l.GetEndPoint(1).Z)) > 1e-6
                                     ? false
                                     : true;
                             }
@@ -206,9 +207,8 @@ namespace CALVADOR.Plugin.General
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                minLine = null;
             }
             return minLine;
         }

@@ -5,6 +5,7 @@ using Autodesk.Revit.UI;
 using CALVADOR.Plugin.Common.Cache;
 using CALVADOR.Plugin.Common.Extend;
 using CALVADOR.Plugin.Common.Helper;
+using CALVADOR.Plugin.Common.Revit.Widgets;
 using CALVADOR.Plugin.WPF.EventHandler;
 using CALVADOR.Plugin.WPF.ViewModel;
 using Xunit;
@@ -16,10 +17,19 @@ namespace CALVADOR.Plugin.General.Tests
         private static List<XYZ> Crop(View view) =>
             view.GetCropRegionShapeManager().GetCropShape()[0].Select(c => c.GetEndPoint(0)).ToList();
 
+        /// <summary>A quarter circle about the origin: the location line of a curved beam.</summary>
+        private class QuarterArc : Curve
+        {
+            public override XYZ GetEndPoint(int index) => index == 0 ? new XYZ(10, 0, 0) : new XYZ(0, 10, 0);
+            public override double Length => 5 * System.Math.PI;
+            public override XYZ Evaluate(double parameter, bool normalized) =>
+                new XYZ(10 * System.Math.Cos(parameter * System.Math.PI / 2), 10 * System.Math.Sin(parameter * System.Math.PI / 2), 0);
+        }
+
         [Fact]
         public void QiuckParallelSection_makes_a_section_along_each_picked_line_and_nothing_when_cancelled()
         {
-            var host = new Host(Host.Building);
+            var host = new Host(Host.Building + "<Element id='30' name='Arc Beam' category='OST_Walls' level='5'><curve start='10,0,0' end='0,10,0'/></Element>");
             Assert.Equal(Result.Cancelled, host.Run(new QiuckParallelSection()));
             Assert.Empty(new FilteredElementCollector(host.Doc).OfClass(typeof(ViewSection)));
 
@@ -34,6 +44,11 @@ namespace CALVADOR.Plugin.General.Tests
             Assert.All(crops[1], p => Assert.Equal(-0.5, p.X, 6));
             Assert.Equal(-5, crops[1].Min(p => p.Y), 6);
             Assert.Equal(25, crops[1].Max(p => p.Y), 6);
+
+            // a curved beam with no straight edge near the pick: the section follows its chord
+            host.Doc.AutoTransaction(() => ((LocationCurve)host.Doc.GetElement(new ElementId(30)).Location).Curve = new QuarterArc());
+            Assert.Equal(Result.Succeeded, host.Pick(30).Run(new QiuckParallelSection()));
+            Assert.All(Crop(new FilteredElementCollector(host.Doc).OfClass(typeof(ViewSection)).Cast<View>().Last()), p => Assert.Equal(10, p.X + p.Y, 6));
         }
 
         [Fact]
