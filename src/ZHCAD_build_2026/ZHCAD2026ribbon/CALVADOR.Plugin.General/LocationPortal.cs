@@ -10,6 +10,8 @@ using System.Windows.Interop;
 using CALVADOR.Plugin.Author;
 using CALVADOR.Plugin.Common.Cache;
 using CALVADOR.Plugin.Common.Helper;
+using CALVADOR.Plugin.Common.Log;
+using CALVADOR.Plugin.Common.Revit.Widgets;
 using CALVADOR.Plugin.Common.WPF;
 using CALVADOR.Plugin.Contracts.Revit;
 using CALVADOR.Plugin.WPF.View;
@@ -80,11 +82,11 @@ namespace CALVADOR.Plugin.General
                         bool isKeepView = locationPortalViewModel.IsKeepView;
                         if (isKeepView)
                         {
-                            view3D.SetOrientation(new ViewOrientation3D(new XYZ(), new XYZ(0.0, 1.0, 0.0), new XYZ(0.0, 0.0, -1.0)));
+                            document.AutoTransaction(() => view3D.SetOrientation(new ViewOrientation3D(new XYZ(), new XYZ(0.0, 1.0, 0.0), new XYZ(0.0, 0.0, -1.0))));
                         }
                         else
                         {
-                            view3D.SetOrientation(new ViewOrientation3D(xYZ, xYZ2, xYZ3));
+                            document.AutoTransaction(() => view3D.SetOrientation(new ViewOrientation3D(xYZ, xYZ2, xYZ3)));
                         }
                     }
                     uIView.ZoomToFit();
@@ -108,7 +110,7 @@ namespace CALVADOR.Plugin.General
                         bool flag5 = view is Autodesk.Revit.DB.View3D;
                         if (flag5)
                         {
-                            view3D.SetOrientation(new ViewOrientation3D(xYZ, xYZ2, xYZ3));
+                            document.AutoTransaction(() => view3D.SetOrientation(new ViewOrientation3D(xYZ, xYZ2, xYZ3)));
                         }
                         uIView.ZoomAndCenterRectangle(list[0], list[1]);
                         bool isKeepView = locationPortalViewModel.IsKeepView;
@@ -118,11 +120,13 @@ namespace CALVADOR.Plugin.General
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ErrorLog.WritingErrorLog(ex);
+                message = ex.Message;
+                result = Result.Failed;
             }
             locationPortalWPF.Close();
-            result = Result.Succeeded;
             return result;
         }
     }
