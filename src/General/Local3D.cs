@@ -36,7 +36,7 @@ namespace CALVADOR.Plugin.General
                     }
                     catch
                     {
-                        return Result.Failed;
+                        return Result.Cancelled;
                     }
 
                     BoundingBoxXYZ bbMin = new BoundingBoxXYZ();
@@ -84,7 +84,7 @@ namespace CALVADOR.Plugin.General
                         }
                     }
 
-                    Transaction transaction = new Transaction(doc, "Create View 3D");
+                    using Transaction transaction = new Transaction(doc, "Create View 3D");
                     transaction.Start();
                     if (view3d == null)
                     {
@@ -110,7 +110,7 @@ namespace CALVADOR.Plugin.General
                     }
                     catch
                     {
-                        return Result.Failed;
+                        return Result.Cancelled;
                     }
                 }
 
@@ -155,7 +155,7 @@ namespace CALVADOR.Plugin.General
                         }
                     }
 
-                    Transaction transaction = new Transaction(doc, "Create View 3D");
+                    using Transaction transaction = new Transaction(doc, "Create View 3D");
                     transaction.Start();
                     if (view3d == null)
                     {

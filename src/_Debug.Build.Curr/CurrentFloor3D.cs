@@ -55,7 +55,7 @@ namespace CALVADOR.Plugin.General
                     FirstOrDefault(q => q.Name == viewNameIso);
 
                 // (x) Начнем транзакцию
-                var transaction = new Transaction(document, viewNameIso);
+                using var transaction = new Transaction(document, viewNameIso);
                 transaction.Start();
 
                 if (isoView is null)
@@ -113,7 +113,7 @@ namespace CALVADOR.Plugin.General
             catch (Exception e)
             {
                 ErrorLog.WritingErrorLog(e);
-                return Result.Succeeded;
+                return Result.Failed;
             }
         }
 

@@ -46,10 +46,10 @@ namespace CALVADOR.Plugin.General.Tests
         }
 
         [Fact]
-        public void Local3D_fails_when_the_pick_is_cancelled()
+        public void Local3D_is_cancelled_when_the_pick_is_cancelled()
         {
             var host = new Host(Host.Building);
-            Assert.Equal(Result.Failed, host.Run(new Local3D()));
+            Assert.Equal(Result.Cancelled, host.Run(new Local3D()));
             Assert.DoesNotContain(new FilteredElementCollector(host.Doc).OfClass(typeof(View3D)), v => v.Name == "3D_ZH");
         }
     }
