@@ -107,6 +107,7 @@ namespace CALVADOR.Plugin.General
                 strengthenSectionWPF.Closing += (sender, e) =>
                 {
                     ExtendCache.SaveCache(viewmodel, PluginType.Revit, "StrengthenSectionWPF");
+                    app.Application.DocumentChanged -= DocumentChangedForSomething;
                 };
 
                 if (viewmodel.ViewCollectionItem != null)
@@ -143,9 +144,11 @@ namespace CALVADOR.Plugin.General
 
                 return Result.Succeeded;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                return Result.Succeeded;
+                ErrorLog.WritingErrorLog(ex);
+                message = ex.Message;
+                return Result.Failed;
             }
         }
 
