@@ -1,5 +1,6 @@
 // Stand-in for Autodesk's RevitAPI.dll (not Revit): graphic overrides of elements and categories
-// in a view, fill patterns and text notes. A view keeps its overrides in the model file as
+// in a view, fill patterns (<FillPatternElement name="<Solid fill>" solid="true"/>) and text notes.
+// A view keeps its overrides in the model file as
 // <override element="20" CutForegroundPatternColor="255,0,0" Transparency="50" .../>
 // (category="OST_Walls" for a category's override).
 using System;
@@ -124,7 +125,30 @@ namespace Autodesk.Revit.DB
 
     public partial class FillPatternElement : Element
     {
+        private bool solid;
+
         protected FillPatternElement() { }
+
+        public FillPattern GetFillPattern() => new FillPattern(solid);
+
+        internal override void Read(XElement x)
+        {
+            base.Read(x);
+            solid = (bool?)x.Attribute("solid") ?? false;
+        }
+
+        internal override void Write(XElement x)
+        {
+            base.Write(x);
+            if (solid) x.SetAttributeValue("solid", true);
+        }
+    }
+
+    public class FillPattern
+    {
+        internal FillPattern(bool isSolidFill) { IsSolidFill = isSolidFill; }
+
+        public bool IsSolidFill { get; }
     }
 
     public partial class TextNoteType : ElementType

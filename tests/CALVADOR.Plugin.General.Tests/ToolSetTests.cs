@@ -19,7 +19,8 @@ namespace CALVADOR.Plugin.General.Tests
         private const string Sheets = @"
   <ViewPlan id='10' name='Level 1'/>
   <ViewPlan id='12' name='Level 2'/>
-  <FillPatternElement id='15' name='&lt;实体填充&gt;'/>
+  <FillPatternElement id='14' name='Diagonal up'/>
+  <FillPatternElement id='15' name='&lt;Solid fill&gt;' solid='true'/>
   <Element id='20' category='OST_Walls'><param name='Comments' type='String' value='fire'/><param name='Mark' type='String' value='W1'/><param name='Width' type='Double' value='1'/></Element>
   <Element id='21' category='OST_Walls'><param name='Comments' type='String' value=''/><param name='Mark' type='String' value='W2'/><param name='Width' type='Double' value='2' readonly='true'/></Element>
   <Element id='22' category='OST_Floors'/>

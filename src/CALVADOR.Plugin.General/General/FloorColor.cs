@@ -118,15 +118,15 @@ public class FloorColor : CustomExternalCommand
                     transactionGroup.Start();
 
                     var pattern = FilterExtension.TCollector<FillPatternElement>(doc)
-                        .FirstOrDefault(f => f.Name.Contains("实体填充"));
+                        .FirstOrDefault(f => f.GetFillPattern().IsSolidFill);
                     var patternId = pattern.Id.IntegerValue;
                     var overrideGraphicSettings = new OverrideGraphicSettings();
-                    overrideGraphicSettings.SetProjectionLinePatternId(new ElementId(patternId));
+                    overrideGraphicSettings.SetSurfaceForegroundPatternId(new ElementId(patternId));
                     AutoUtil.AutoTransaction(doc, () =>
                     {
                         for (var i = 0; i < floorList.Count; i++)
                         {
-                            overrideGraphicSettings.SetProjectionLineColor(elevationColorPairs[elevationList[i]]);
+                            overrideGraphicSettings.SetSurfaceForegroundPatternColor(elevationColorPairs[elevationList[i]]);
                             view.SetElementOverrides(floorList[i].Id, overrideGraphicSettings);
                         }
                     });
@@ -143,7 +143,7 @@ public class FloorColor : CustomExternalCommand
         {
             System.Windows.MessageBox.Show(ex.ToString());
             message = ex.Message;
-            return Result.Succeeded;
+            return Result.Failed;
         }
 
         return Result.Succeeded;

@@ -37,7 +37,7 @@ namespace CALVADOR.Plugin.WPF.EventHandler
             {
                 var color = viewModel.GetColor();
                 var fill = color == null ? ElementId.InvalidElementId
-                    : new FilteredElementCollector(doc).OfClass(typeof(FillPatternElement)).First(x => x.Name.Contains("<实体填充>")).Id;
+                    : new FilteredElementCollector(doc).OfClass(typeof(FillPatternElement)).Cast<FillPatternElement>().First(x => x.GetFillPattern().IsSolidFill).Id;
                 color ??= Color.InvalidColorValue;
                 over.SetCutForegroundPatternColor(color).SetCutForegroundPatternId(fill)
                     .SetCutBackgroundPatternColor(color).SetCutBackgroundPatternId(fill)

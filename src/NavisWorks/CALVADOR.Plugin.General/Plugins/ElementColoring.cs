@@ -101,7 +101,7 @@ namespace CALVADOR.Plugin.General
                     return Result.Succeeded;
                 }
                 View view = doc.ActiveView;
-                Element fill = new FilteredElementCollector(doc).OfClass(typeof(FillPatternElement)).Where(x => x.Name.Contains("<实体填充>")).FirstOrDefault();
+                Element fill = new FilteredElementCollector(doc).OfClass(typeof(FillPatternElement)).Cast<FillPatternElement>().Where(x => x.GetFillPattern().IsSolidFill).FirstOrDefault();
                 int ID = int.Parse(fill.Id.ToString());
                 Autodesk.Revit.DB.Color color1 = Autodesk.Revit.DB.Color.InvalidColorValue;
                 string[] colors = ExtendCache.ContentValue(cachelist, ConfigStr.COLOR).Split('-');
@@ -146,13 +146,13 @@ namespace CALVADOR.Plugin.General
                 using (Transaction transaction = new Transaction(doc, "粉刷构件"))
                 {
                     transaction.Start();
-                    try
+                    foreach (var item in userids)
                     {
-                        foreach (var item in userids)
+                        try
                         {
                             view.SetElementOverrides(item, over);
-                        }
-                    } catch { }
+                        } catch { }
+                    }
                     transaction.Commit();
                 }
                 selection.SetElementIds(new List<ElementId>());
