@@ -78,7 +78,7 @@ namespace CALVADOR.Plugin.General
                             {
                                 unloadedLinkType = _RevitLinkTypes.FirstOrDefault(o => ModelPathUtils.ConvertModelPathToUserVisiblePath(o.GetExternalFileReference().GetAbsolutePath()) == path);
                             }
-                            else if (RevitLinkTypes.Count != 0)
+                            if (RevitLinkTypes.Count != 0)
                             {
                                 unusedLinkType = RevitLinkTypes.FirstOrDefault(o => ModelPathUtils.ConvertModelPathToUserVisiblePath(o.GetExternalFileReference().GetAbsolutePath()) == path);
                             }
