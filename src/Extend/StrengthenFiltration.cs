@@ -87,10 +87,8 @@ namespace CALVADOR.Plugin.General
 
                 ExtendCache.SettingCache(common, PluginType.General, "StrengthenFiltration");
 
-                if (common.SelCheckBox != "")
+                if (common.SelCheckBox != "" && arr.Remove(common.SelCheckBox))
                 {
-                    arr.Remove(common.SelCheckBox);
-
                     arr.Insert(0, common.SelCheckBox);
                 }
                 else

@@ -94,7 +94,7 @@ public class ToolSet : CustomExternalCommand
         if (Uidoc != null && Uidoc.Application.ActiveUIDocument != null)
         {
             var document = Uidoc.Application.ActiveUIDocument.Document;
-            if (document != null) document.Save();
+            if (document != null) revitEvent.Raise((app, o) => document.Save());
         }
     }
 }
