@@ -113,6 +113,7 @@ namespace CALVADOR.Plugin.General
                 {
                     ErrorLog.WritingErrorLog(e);
                 }
+                promptBox.Close();
             }
             catch
             {

@@ -148,6 +148,7 @@ namespace CALVADOR.Plugin.General
 
                                     ts.Commit();
                                 }
+                                break;
                             }
                         }
                     }

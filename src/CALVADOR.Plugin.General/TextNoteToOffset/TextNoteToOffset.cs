@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
@@ -61,7 +62,8 @@ namespace CALVADOR.Plugin.General {
                                     var parameter1 = ParameterUtil.GetParameter(well, "名称");
                                     parameter1.Set(text);
                                 } else {
-                                    var h = (double.Parse(text) - output["绝对标高"]) * 1000;
+                                    if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var elevation)) continue;
+                                    var h = (elevation - output["绝对标高"]) * 1000;
                                     var parameter0 = ParameterUtil.GetParameter(well, "偏移量");
                                     parameter0.Set(h / 304.8);
                                     var parameter = ParameterUtil.GetParameter(well, "起始高度偏移");

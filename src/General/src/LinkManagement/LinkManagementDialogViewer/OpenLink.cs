@@ -163,11 +163,14 @@ namespace CALVADOR.Plugin.General
                             {
                                 try
                                 {
-                                    callbackFileInfo.Type.Load();
+                                    var loadResult = callbackFileInfo.Type.Load();
+                                    if (loadResult.LoadResult != LinkLoadResultType.LinkLoaded)
+                                        MessageBox.Show("链接加载失败：" + loadResult.LoadResult, "加载确认");
                                 }
                                 catch (Exception err)
                                 {
                                     ConsoleUtil.WriteLine(err);
+                                    MessageBox.Show("链接加载失败：" + err.Message, "加载确认");
                                 }
                             }
 

@@ -91,6 +91,7 @@ namespace CALVADOR.Plugin.General
                                 viewschedulelist.FirstOrDefault(s => s.Name == viewScheduleName);
                             var categoryId = viewScheduleViewSchedule.Definition.CategoryId;
                             var category = Category.GetCategory(doc, categoryId);
+                            var helperAdded = false;
                             AutoUtil.AutoTransaction(doc, () =>
                             {
                                 try
@@ -110,7 +111,10 @@ namespace CALVADOR.Plugin.General
                                         }
 
                                     if (!value && parameter != null)
+                                    {
                                         viewScheduleViewSchedule.Definition.AddField(parameter);
+                                        helperAdded = true;
+                                    }
                                 }
                                 catch
                                 {
@@ -135,13 +139,13 @@ namespace CALVADOR.Plugin.General
 
                             var excelParameter = new ExcelParameter(new FileInfo(excelFile),
                                 new FileInfo(excelPackageFile));
-                            var excelPackage = ExcelAssist.ToExcel(excelParameter, dataTable, true);
+                            using var excelPackage = ExcelAssist.ToExcel(excelParameter, dataTable, true);
                             var worksheet =
                                 excelPackage.Workbook.Worksheets.FirstOrDefault(x =>
                                     x.Name.ToLower() == excelParameter.SheetName.ToLower());
-                            worksheet.Column(viewScheduleViewSchedule.Definition.GetFieldCount()).Hidden = true;
+                            if (helperAdded) worksheet.Column(viewScheduleViewSchedule.Definition.GetFieldCount()).Hidden = true;
                             excelPackage.Save();
-                            AutoUtil.AutoTransaction(doc, () =>
+                            if (helperAdded) AutoUtil.AutoTransaction(doc, () =>
                             {
                                 viewScheduleViewSchedule.Definition.RemoveField(
                                     viewScheduleViewSchedule.Definition.GetFieldCount() - 1);
