@@ -29,6 +29,14 @@ namespace CALVADOR.Plugin.General.Tests
             Assert.Null(results[2, 0]);
             Assert.Equal(new object[] { "3048", "20", "1524", "21" }, new[] { results[3, 0], results[3, 1], results[4, 0], results[4, 1] });
             Assert.Equal(5, results.GetLength(0));
+
+            // a sheet with no cells filled reads as no rows
+            using (var package = new OfficeOpenXml.ExcelPackage(file))
+            {
+                package.Workbook.Worksheets["sheet1"].Cells.Clear();
+                package.Save();
+            }
+            Assert.Empty(new ExcelParameter(file).As2DArray());
         }
 
         private static readonly string Dxf = string.Join("\n", "0", "SECTION", "2", "HEADER", "9", "$INSUNITS", "70", "6", "0", "ENDSEC",

@@ -1,5 +1,7 @@
+using System.IO;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using CALVADOR.Plugin.Common.Helper;
 using Xunit;
 
 namespace CALVADOR.Plugin.General.Tests
@@ -46,11 +48,25 @@ namespace CALVADOR.Plugin.General.Tests
         }
 
         [Fact]
-        public void Local3D_is_cancelled_when_the_pick_is_cancelled()
+        public void Local3D_is_cancelled_when_the_pick_is_cancelled_and_fails_when_nothing_picked_has_a_box_even_if_the_log_cannot_be_written()
         {
             var host = new Host(Host.Building);
             Assert.Equal(Result.Cancelled, host.Run(new Local3D()));
             Assert.DoesNotContain(new FilteredElementCollector(host.Doc).OfClass(typeof(View3D)), v => v.Name == "3D_ZH");
+
+            // the error log's place is taken by a folder, so it cannot be written
+            var log = Path.Combine(FileHelper.GetAssemblyDirectory(), "Log", "Error.log");
+            if (File.Exists(log)) File.Delete(log);
+            Directory.CreateDirectory(log);
+            try
+            {
+                host.UiDoc.ActiveView = (View)host.Doc.GetElement(new ElementId(11));
+                Assert.Equal(Result.Failed, host.Pick(5).Run(new Local3D()));
+            }
+            finally
+            {
+                Directory.Delete(log);
+            }
         }
     }
 }

@@ -59,6 +59,7 @@ namespace CALVADOR.Plugin.General.Tests
                 Assert.True(FileHelper.IsFileInUse(path));
             }
             Assert.False(FileHelper.IsFileInUse(path));
+            Assert.False(FileHelper.IsFileInUse(path + ".new"));
         }
     }
 }

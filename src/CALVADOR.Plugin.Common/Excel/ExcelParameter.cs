@@ -33,6 +33,7 @@ namespace CALVADOR.Plugin.Common.Excel
             {
                 var worksheet = package.Workbook.Worksheets.FirstOrDefault(x => x.Name.ToLower() == SheetName.ToLower())
                                 ?? package.Workbook.Worksheets.First();
+                if (worksheet.Dimension == null) return new object[0, 0];
                 var end = worksheet.Dimension.End;
                 var values = new object[end.Row, end.Column];
                 for (var row = 1; row <= end.Row; row++)

@@ -40,7 +40,7 @@ namespace CALVADOR.Plugin.Common.Helper
             Path.Combine(GetAssemblyDirectory(), "Cache", PluginType.General.ToString(), type.Name, fileName);
 
         /// <summary>
-        /// 文件是否被占用（不能独占打开）
+        /// 文件是否被占用（存在但不能独占打开）
         /// </summary>
         public static bool IsFileInUse(string path)
         {
@@ -49,6 +49,10 @@ namespace CALVADOR.Plugin.Common.Helper
                 using (new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
                 {
                 }
+                return false;
+            }
+            catch (IOException e) when (e is FileNotFoundException || e is DirectoryNotFoundException)
+            {
                 return false;
             }
             catch (IOException)

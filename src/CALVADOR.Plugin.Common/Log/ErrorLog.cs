@@ -23,7 +23,7 @@ namespace CALVADOR.Plugin.Common.Log
                 Directory.CreateDirectory(dir);
                 File.AppendAllText(Path.Combine(dir, file), $"{DateTime.Now:yyyy-MM-dd HH:mm:ss} {text}{Environment.NewLine}");
             }
-            catch (IOException)
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
             {
                 // a log that cannot be written must not stop the command
             }
