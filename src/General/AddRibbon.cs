@@ -199,11 +199,11 @@ public class AddRibbon : CustomExternalApplication
         formatS.CreateButton(text: "说明文档", tooltip: "如果您您遇到使用问题，请先查阅说明文档。", typeof(TabControl),
             btn => { btn.SetLargeImage(largeImage00).SetSmallImage(smallImage00).SetContextualHelp(ContextualHelpType.Url, video); });
         formatS.CreateButton(text: "族属性", tooltip: "族属性。", typeof(PropertyClan),
-            btn => { btn.SetLargeImage(largeImage01).SetSmallImage(smallImage01).SetContextualHelp(ContextualHelpType.Url, video); });
+            btn => { btn.SetLargeImage(largeImage02).SetSmallImage(smallImage02).SetContextualHelp(ContextualHelpType.Url, video); });
         formatS.CreateButton(text: "背景切换", tooltip: "背景切换。", typeof(BackgroundSwitch),
             btn => { btn.SetLargeImage(largeImage0).SetSmallImage(smallImage0).SetContextualHelp(ContextualHelpType.Url, video); });
         formatS.CreateButton(text: "批量标高", tooltip: "批量标高。", typeof(BatchLevels),
-            btn => { btn.SetLargeImage(largeImage02).SetSmallImage(smallImage02).SetContextualHelp(ContextualHelpType.Url, video); });
+            btn => { btn.SetLargeImage(largeImage01).SetSmallImage(smallImage01).SetContextualHelp(ContextualHelpType.Url, video); });
         formatS.CreateButton(text: "浮动轴号", tooltip: "浮动轴号。", typeof(FloatingAxisSymbol),
             btn => { btn.SetLargeImage(largeImage03).SetSmallImage(smallImage03).SetContextualHelp(ContextualHelpType.Url, video); });
 
@@ -227,11 +227,11 @@ public class AddRibbon : CustomExternalApplication
         localS.CreateButton(text: "标记问题", tooltip: "将指定图元标记为问题图元。", typeof(IssueReport),
             btn => { btn.SetLargeImage(largeImage015).SetSmallImage(smallImage015).SetContextualHelp(ContextualHelpType.Url, video); });
         localS.CreateButton(text: "局部三维", tooltip: "在选择视口外的其他视口中隐藏与选择视口中所选图元相同类型图元及剖面框，保留该图元和剖面框在本视口中可见。", typeof(Local3D),
-            btn => { btn.SetLargeImage(largeImage15).SetSmallImage(smallImage15).SetContextualHelp(ContextualHelpType.Url, video); });
-        localS.CreateButton(text: "楼层三维", tooltip: "此工具将移除图元外的其他所有部分，操作后可复原。", typeof(CurrentFloor3D),
             btn => { btn.SetLargeImage(largeImage012).SetSmallImage(smallImage012).SetContextualHelp(ContextualHelpType.Url, video); });
-        localS.CreateButton(text: "工具箱", tooltip: "工具箱。", typeof(Toolkit),
+        localS.CreateButton(text: "楼层三维", tooltip: "此工具将移除图元外的其他所有部分，操作后可复原。", typeof(CurrentFloor3D),
             btn => { btn.SetLargeImage(largeImage014).SetSmallImage(smallImage014).SetContextualHelp(ContextualHelpType.Url, video); });
+        localS.CreateButton(text: "工具箱", tooltip: "工具箱。", typeof(Toolkit),
+            btn => { btn.SetLargeImage(largeImage15).SetSmallImage(smallImage15).SetContextualHelp(ContextualHelpType.Url, video); });
         localS.CreateButton(text: "按需过滤", tooltip: "此工具按需搜索、隔离出指定图元。", typeof(FilterVisibility),
             btn => { btn.SetLargeImage(largeImage013).SetSmallImage(smallImage013).SetContextualHelp(ContextualHelpType.Url, video); });
         #endregion
@@ -239,11 +239,11 @@ public class AddRibbon : CustomExternalApplication
         #region Section
 
         localS.CreateButton(text: "加强剖面", tooltip: "加强剖面。", typeof(StrengthenSection),
-            btn => { btn.SetLargeImage(largeImage13).SetSmallImage(smallImage13).SetContextualHelp(ContextualHelpType.Url, video); });
+            btn => { btn.SetLargeImage(largeImage16).SetSmallImage(smallImage16).SetContextualHelp(ContextualHelpType.Url, video); });
         localS.CreateButton(text: "创建平行剖面", tooltip: "以线或线组为截面，生成多个平行的剖面视图。", typeof(QiuckParallelSection),
             btn => { btn.SetLargeImage(largeImage14).SetSmallImage(smallImage14).SetContextualHelp(ContextualHelpType.Url, video); });
         localS.CreateButton(text: "快速剖面", tooltip: "快速创建剖面(适用于常规剖面)。", typeof(QuickSection),
-            btn => { btn.SetLargeImage(largeImage16).SetSmallImage(smallImage16).SetContextualHelp(ContextualHelpType.Url, video); });
+            btn => { btn.SetLargeImage(largeImage13).SetSmallImage(smallImage13).SetContextualHelp(ContextualHelpType.Url, video); });
         #endregion
 
         #region ToolSet
@@ -251,21 +251,21 @@ public class AddRibbon : CustomExternalApplication
         toolSetS.CreateButton(text: "公共图幅", tooltip: "当视口与多个图幅产生共享关系时，使用该工具可以批量获取视口的反向引用、批量应用视口类型、批量管理视口关联的图纸", typeof(CommonPlace),
             btn => { btn.SetLargeImage(largeImage8).SetSmallImage(smallImage8).SetContextualHelp(ContextualHelpType.Url, video); });
         toolSetS.CreateButton(text: "元素上色", tooltip: "此工具用材质给指定类型构件着色。", typeof(ElementColoring),
-            btn => { btn.SetLargeImage(largeImage7).SetSmallImage(smallImage7).SetContextualHelp(ContextualHelpType.Url, video); });
+            btn => { btn.SetLargeImage(largeImage10).SetSmallImage(smallImage10).SetContextualHelp(ContextualHelpType.Url, video); });
         toolSetS.CreateButton(text: "高级过滤", tooltip: "通过查询或者拾取，动态关联视图。", typeof(AdvancedFiltering),
-            btn => { btn.SetLargeImage(largeImage09).SetSmallImage(smallImage09).SetContextualHelp(ContextualHelpType.Url, video); });
+            btn => { btn.SetLargeImage(largeImage9).SetSmallImage(smallImage9).SetContextualHelp(ContextualHelpType.Url, video); });
         toolSetS.CreateButton(text: "公共视图", tooltip: "共享的公共视图。", typeof(ToolSet),
             btn => { btn.SetLargeImage(largeImageToolSet).SetSmallImage(smallImageToolSet).SetContextualHelp(ContextualHelpType.Url, video); });
         toolSetS.CreateButton(text: "视口过滤", tooltip: "此工具用于过滤视口。", typeof(FindOverlap),
-            btn => { btn.SetLargeImage(largeImage9).SetSmallImage(smallImage9).SetContextualHelp(ContextualHelpType.Url, video); });
+            btn => { btn.SetLargeImage(largeImage09).SetSmallImage(smallImage09).SetContextualHelp(ContextualHelpType.Url, video); });
         toolSetS.CreateButton(text: "地点入口", tooltip: "此工具通过入口跳转指定图纸号的图纸。", typeof(LocationPortal),
             btn => { btn.SetLargeImage(largeImageLocationPortal).SetSmallImage(smallImageLocationPortal).SetContextualHelp(ContextualHelpType.Url, video); });
         toolSetS.CreateButton(text: "通用刷子", tooltip: "此工具界面点击左上原点向右向下滑动选取公共视图矩形,保留需求内容后点击画板图标生成。共享视图边界线跟随原始视图可变动可修饰。", typeof(UniversalBrush),
-            btn => { btn.SetLargeImage(largeImage10).SetSmallImage(smallImage10).SetContextualHelp(ContextualHelpType.Url, video); });
+            btn => { btn.SetLargeImage(largeImage12).SetSmallImage(smallImage12).SetContextualHelp(ContextualHelpType.Url, video); });
         toolSetS.CreateButton(text: "CAD文字转换", tooltip: "将导入的CAD文件中的多行文字转换为Revit中的文字。", typeof(CADTextConversion),
             btn => { btn.SetLargeImage(largeImage11).SetSmallImage(smallImage11).SetContextualHelp(ContextualHelpType.Url, video); });
         toolSetS.CreateButton(text: "报表导出Excel", tooltip: "将明细表数据导出至Excel中。", typeof(ViewScheduleToExcel),
-            btn => { btn.SetLargeImage(largeImage12).SetSmallImage(smallImage12).SetContextualHelp(ContextualHelpType.Url, video); });
+            btn => { btn.SetLargeImage(largeImage7).SetSmallImage(smallImage7).SetContextualHelp(ContextualHelpType.Url, video); });
         #endregion
 
         #region Other
