@@ -61,8 +61,7 @@ namespace CALVADOR.Plugin.General
         /// <returns></returns>
         public override Result CustomExecute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
-            bool interests = IsStart;
-            if (interests)
+            if (IsStart)
             {
                 MessageBox.Show("点击关闭加载，加载状态停止变化加载");
                 IsStart = false;
@@ -78,8 +77,7 @@ namespace CALVADOR.Plugin.General
 
         private void ExternalEvents(UIApplication uiApplication, object @object)
         {
-            bool interests = IsStart;
-            if (interests != false)
+            if (IsStart)
             {
                 uiApp = uiApplication;
                 myTimer.Tick += myTimerCallback;
@@ -123,10 +121,7 @@ namespace CALVADOR.Plugin.General
         /// <param name="e"></param>
         private static void UpdateFloatingAxisSymbols(object sender, object e)
         {
-            bool res = uiApp == null || uiApp.ActiveUIDocument == null || uiApp.ActiveUIDocument.ActiveView == null;
-            bool interests = res;
-
-            if (interests)
+            if (uiApp == null || uiApp.ActiveUIDocument == null || uiApp.ActiveUIDocument.ActiveView == null)
             {
                 if (!isClose)
                 {
@@ -147,8 +142,7 @@ namespace CALVADOR.Plugin.General
                 new FilteredElementCollector(uiApp.ActiveUIDocument.Document, uiApp.ActiveUIDocument.ActiveView.Id);
 
             List<Grid> lstGrid = cll.OfCategory(BuiltInCategory.OST_Grids)
-                .OfClass(typeof(Grid)).ToList()
-                .Select(t => (Grid)t).ToList();
+                .OfClass(typeof(Grid)).Cast<Grid>().ToList();
             ScreenClientPointUtils revitPointUtils = new ScreenClientPointUtils(uiApp.ActiveUIDocument);
             Point bottomLeft = default, topRight = default;
             revitPointUtils.GetWorkspaceRect(ref bottomLeft, ref topRight);
@@ -159,8 +153,7 @@ namespace CALVADOR.Plugin.General
                 Placement(grid, lstWorkspaceRectLine, revitPointUtils);
             }
             //移除上一个视图中的存在下一个视图中不存在的轴号
-            List<FloatingAxisSymbolWPF> lstRemoveWPF = new List<FloatingAxisSymbolWPF>();
-            lstRemoveWPF = lstFloatingAxisSymbol.Except(lstGrid.Join(lstFloatingAxisSymbol, t => t.Name, (s) => s.GridName, (t, s) => s)).ToList();
+            List<FloatingAxisSymbolWPF> lstRemoveWPF = lstFloatingAxisSymbol.Except(lstGrid.Join(lstFloatingAxisSymbol, t => t.Name, (s) => s.GridName, (t, s) => s)).ToList();
             lstRemoveWPF.ForEach(i => i.Reset());
         }
 
@@ -171,7 +164,7 @@ namespace CALVADOR.Plugin.General
         /// <param name="topRight">表示矩形右上角的 Point 对象。</param>
         /// <param name="revitPointUtils">用于处理 Revit 点相关操作的工具对象。</param>
         /// <returns>返回一个包含四条 WorkspaceRectLine 的列表，代表矩形的四个边。</returns>
-        private static List<WorkspaceRectLine> SystemDisplayConverToWorkspaceRectLine(Point bottomLeft, Point topRight, object revitPointUtils)
+        private static List<WorkspaceRectLine> SystemDisplayConverToWorkspaceRectLine(Point bottomLeft, Point topRight, ScreenClientPointUtils revitPointUtils)
         {
             return new List<WorkspaceRectLine>
             {
@@ -211,12 +204,11 @@ namespace CALVADOR.Plugin.General
         /// <param name="loaction">线段在工作区的位置</param>
         /// <param name="revitPointUtils">用于处理 Revit 坐标转换的工具对象</param>
         /// <returns>包含线条和位置信息的 WorkspaceRectLine 对象</returns>
-        private static WorkspaceRectLine CreateWorkspaceRectLine(Point linePoint, Point linePoint1, WorkspaceRectLineLoaction loaction, object revitPointUtils)
+        private static WorkspaceRectLine CreateWorkspaceRectLine(Point linePoint, Point linePoint1, WorkspaceRectLineLoaction loaction, ScreenClientPointUtils revitPointUtils)
         {
-            ScreenClientPointUtils pointUtils = (ScreenClientPointUtils)revitPointUtils;
             return new WorkspaceRectLine(
-                Line.CreateBound(pointUtils.SystemDisplayPointTo2ScreenXYZ(linePoint),
-                    pointUtils.SystemDisplayPointTo2ScreenXYZ(linePoint1)), loaction);
+                Line.CreateBound(revitPointUtils.SystemDisplayPointTo2ScreenXYZ(linePoint),
+                    revitPointUtils.SystemDisplayPointTo2ScreenXYZ(linePoint1)), loaction);
         }
 
         /// <summary>
@@ -226,14 +218,14 @@ namespace CALVADOR.Plugin.General
         /// <param name="grid">表示网格的对象实例</param>
         /// <param name="lstWorkspaceRectLine">包含工作区矩形线条的集合</param>
         /// <param name="revitPointUtils">用于处理 Revit 点的工具类</param>
-        static void Placement(object grid, List<WorkspaceRectLine> lstWorkspaceRectLine, object revitPointUtils)
+        static void Placement(Grid grid, List<WorkspaceRectLine> lstWorkspaceRectLine, ScreenClientPointUtils revitPointUtils)
         {
             //网格线是否在block内
             List<Point> lstIntersectPosetion;
-            bool res = CheckIsGridIntersectWorkspaceRect(grid, lstWorkspaceRectLine, out lstIntersectPosetion, revitPointUtils);
+            bool intersects = CheckIsGridIntersectWorkspaceRect(grid, lstWorkspaceRectLine, out lstIntersectPosetion, revitPointUtils);
             //用于判断个悬浮窗是否移除
             int[] intRang = { 0, 1 };
-            string gridName = ((Element)grid).Name;
+            string gridName = grid.Name;
 
             //设置悬浮窗，并记录悬浮窗数量
             if (lstIntersectPosetion.Count < 3)
@@ -243,13 +235,13 @@ namespace CALVADOR.Plugin.General
                     SetWindowLocation(grid, lstIntersectPosetion[i], i);
                 }
                 //裁切标识位，删除标识位窗口
-                IEnumerable<int> res1 = intRang.Except(lstIntersectPosetion.Select(t => lstIntersectPosetion.IndexOf(t)));
-                if (res1.Any())
+                IEnumerable<int> unused = intRang.Except(lstIntersectPosetion.Select(t => lstIntersectPosetion.IndexOf(t)));
+                if (unused.Any())
                 {
-                    RemoveWindow($"{gridName}_{res1.First()}");
+                    RemoveWindow($"{gridName}_{unused.First()}");
                 }
             }
-            if (!res)
+            if (!intersects)
             {
                 RemoveWindow($"{gridName}_{0}");
                 RemoveWindow($"{gridName}_{1}");
@@ -260,15 +252,13 @@ namespace CALVADOR.Plugin.General
         /// 根据指定的ID查找并重置相应的悬浮窗口。
         /// </summary>
         /// <param name="id">要查找并重置的悬浮窗口的标识符。</param>
-        static void RemoveWindow(object id)
+        static void RemoveWindow(string id)
         {
             //根据identify取消窗口标识位
-            string identify = (string)id;
-            var res = lstFloatingAxisSymbol.FirstOrDefault(t => t.Id.Equals(identify));
-            bool res1 = res != null;
-            if (res1)
+            var window = lstFloatingAxisSymbol.FirstOrDefault(t => t.Id.Equals(id));
+            if (window != null)
             {
-                res.Reset();
+                window.Reset();
             }
         }
 
@@ -280,21 +270,20 @@ namespace CALVADOR.Plugin.General
         /// <param name="lstIntersectPosetion">矩形工作区中与网格点有交点的集合</param>
         /// <param name="revitPointUtils">revit中的坐标转换点</param>
         /// <returns></returns>
-        private static bool CheckIsGridIntersectWorkspaceRect(object grid, List<WorkspaceRectLine> lstWorkspaceRectLine, out List<Point> lstIntersectPosetion, object revitPointUtils)
+        private static bool CheckIsGridIntersectWorkspaceRect(Grid grid, List<WorkspaceRectLine> lstWorkspaceRectLine, out List<Point> lstIntersectPosetion, ScreenClientPointUtils revitPointUtils)
         {
             bool result = false;
             lstIntersectPosetion = new List<Point>();
-            int i = 0;
             int svgWidthAndHeight = FloatingAxisSymbolWPF.WidthAndHeight / 2;
             for (int j = 0; j < lstWorkspaceRectLine.Count; j++)
             {
                 //生成每一条筛出的边，与部门网格线进行交点判断
-                ((Curve)lstWorkspaceRectLine[j].SpaceLine).Intersect(((Grid)grid).Curve, out IntersectionResultArray res1);
-                if (res1?[0] != null)
+                lstWorkspaceRectLine[j].SpaceLine.Intersect(grid.Curve, out IntersectionResultArray intersections);
+                if (intersections?[0] != null)
                 {
                     result = true;
-                    XYZ res = res1[0].XYZPoint;
-                    Point point = ((ScreenClientPointUtils)revitPointUtils).ViewPlan2Screen(res);
+                    XYZ intersection = intersections[0].XYZPoint;
+                    Point point = revitPointUtils.ViewPlan2Screen(intersection);
                     //将生成的 2D Screen 点做xy偏移以符合设计效果
                     if (lstWorkspaceRectLine[j].Loaction.Equals(WorkspaceRectLineLoaction.Bottom))
                     {
@@ -315,7 +304,6 @@ namespace CALVADOR.Plugin.General
                         point.Y -= svgWidthAndHeight;
                     }
                     lstIntersectPosetion.Add(point);
-                    i++;
                 }
             }
             return result;
@@ -326,13 +314,11 @@ namespace CALVADOR.Plugin.General
         /// <param name="grid"></param>
         /// <param name="point"></param>
         /// <param name="num"></param>
-        private static void SetWindowLocation(object grid, Point point, int num)
+        private static void SetWindowLocation(Grid grid, Point point, int num)
         {
 
-            var identify = (Grid)grid;
-            FloatingAxisSymbolWPF svgWindow = lstFloatingAxisSymbol.FirstOrDefault(t => t.Id.Equals($"{identify.Name}_{num}"));
-            bool res = svgWindow == null;
-            if ((res) == false)
+            FloatingAxisSymbolWPF svgWindow = lstFloatingAxisSymbol.FirstOrDefault(t => t.Id.Equals($"{grid.Name}_{num}"));
+            if (svgWindow != null)
             {
                 svgWindow.SetPoint(point);
                 return;
@@ -340,10 +326,10 @@ namespace CALVADOR.Plugin.General
             FloatingAxisSymbolWPF idleWindow = lstFloatingAxisSymbol.FirstOrDefault(t => string.IsNullOrWhiteSpace(t.Id));
             if (idleWindow != null)
             {
-                idleWindow.Set(identify.Name, point, num);
+                idleWindow.Set(grid.Name, point, num);
                 return;
             }
-            svgWindow = new FloatingAxisSymbolWPF(identify.Name, point, num);
+            svgWindow = new FloatingAxisSymbolWPF(grid.Name, point, num);
             svgWindow.Show();
             lstFloatingAxisSymbol.Add(svgWindow);
         }

@@ -29,7 +29,7 @@ namespace CALVADOR.Plugin.General
     [Transaction(TransactionMode.Manual)]
     internal class OpenLink : CustomExternalCommand
     {
-        private object testingDocumentsTimer;
+        private Timer testingDocumentsTimer;
 
         private long waitingTimeMax = 300000L;
 
@@ -121,8 +121,8 @@ namespace CALVADOR.Plugin.General
                     if (!t.Result)
                     {
                         testingDocumentsTimer = new System.Timers.Timer(1000d);
-                        ((Timer)testingDocumentsTimer).Elapsed += new System.Timers.ElapsedEventHandler(TestingCallback);
-                        ((Timer)testingDocumentsTimer).Start();
+                        testingDocumentsTimer.Elapsed += new System.Timers.ElapsedEventHandler(TestingCallback);
+                        testingDocumentsTimer.Start();
                     }
                 });
 
@@ -135,31 +135,29 @@ namespace CALVADOR.Plugin.General
             }
         }
 
-        private void TestingCallback(object pathObject, ElapsedEventArgs e)
+        private void TestingCallback(object sender, ElapsedEventArgs e)
         {
-            (testingDocumentsTimer as Timer)?.Stop();
+            testingDocumentsTimer?.Stop();
 
             var path = callbackFileInfo.Path;
             if (string.IsNullOrWhiteSpace(path) || !FileHelper.IsFileInUse(path))
             {
-                (testingDocumentsTimer as Timer)?.Dispose();
+                testingDocumentsTimer?.Dispose();
                 return;
             }
 
             try
             {
                 var fileCurrentTime = new FileInfo(path).LastWriteTime;
-                var b = fileCurrentTime > callbackFileInfo.FileUpdateDate;
-                if (b)
+                if (fileCurrentTime > callbackFileInfo.FileUpdateDate)
                 {
                     callbackFileInfo.FileUpdateDate = fileCurrentTime;
                     callbackFileInfo.RevitEventHandler.Raise((uiapp, o) =>
                     {
                         callbackFileInfo.Dispatcher.Invoke(() =>
                         {
-                            var b1 = MessageBox.Show("您是否需要再次加载该链接？", "加载确认", MessageBoxButton.YesNo,
-                                MessageBoxImage.Question) == MessageBoxResult.Yes;
-                            if (b1)
+                            if (MessageBox.Show("您是否需要再次加载该链接？", "加载确认", MessageBoxButton.YesNo,
+                                MessageBoxImage.Question) == MessageBoxResult.Yes)
                             {
                                 try
                                 {
@@ -174,7 +172,7 @@ namespace CALVADOR.Plugin.General
                                 }
                             }
 
-                            (testingDocumentsTimer as Timer)?.Start();
+                            testingDocumentsTimer?.Start();
                         });
                     });
                     return;
@@ -182,7 +180,7 @@ namespace CALVADOR.Plugin.General
 
                 if (testingDocumentsTimer != null)
                 {
-                    (testingDocumentsTimer as Timer)?.Start();
+                    testingDocumentsTimer?.Start();
                 }
             }
             catch (Exception err)

@@ -36,7 +36,7 @@ public class ToolSet : CustomExternalCommand
 
     private static UIDocument Uidoc;
 
-    private static System.EventHandler myTimerCallback = AtuoSave;
+    private static System.EventHandler myTimerCallback = AutoSave;
 
     private static bool IsStart { get; set; } = true;
 
@@ -48,7 +48,7 @@ public class ToolSet : CustomExternalCommand
         {
             if (commandData == null) throw new ArgumentNullException(nameof(commandData));
 
-            var uiDocument = (UIDocument)commandData.Application.ActiveUIDocument;
+            var uiDocument = commandData.Application.ActiveUIDocument;
             Uidoc = uiDocument;
             var window = new ToolSetWPF();
             var eventHandler = new ToolSetHandler(commandData.Application);
@@ -84,7 +84,7 @@ public class ToolSet : CustomExternalCommand
         }
     }
 
-    private static void AtuoSave(object sender, object e)
+    private static void AutoSave(object sender, object e)
     {
         num++;
         if (!toolSetWPFViewModel.IsOpen || InitializeExecute.IsStart) return;
