@@ -41,7 +41,7 @@ namespace CALVADOR.Plugin.General
                     return Result.Failed;
                 }
     
-                // (x) Получим уровень, выбранного вида
+                // Получим уровень, выбранного вида
                 var currentFloor = currentView.GenLevel;
 
                 var upperFloor = FilterExtension.TCollector<Level>(document).
@@ -50,22 +50,22 @@ namespace CALVADOR.Plugin.General
 
                 string viewNameIso = "3D_MS_RC_FLOOR_AXIS";
 
-                // (x) Получим 3D вид этажа
+                // Получим 3D вид этажа
                 var isoView = FilterExtension.TCollector<View3D>(document).
                     FirstOrDefault(q => q.Name == viewNameIso);
 
-                // (x) Начнем транзакцию
+                // Начнем транзакцию
                 using var transaction = new Transaction(document, viewNameIso);
                 transaction.Start();
 
                 if (isoView is null)
                 {
-                    // (x) Создаем новый 3Д вид, если его нет
+                    // Создаем новый 3Д вид, если его нет
                     var systemViewTypeIso = FilterExtension.TCollector<ViewFamilyType>(document).
                         FirstOrDefault(q => q.ViewFamily == ViewFamily.ThreeDimensional);
                     isoView = View3D.CreateIsometric(document, systemViewTypeIso.Id);
 
-                    // (x) Настроим отображение вида
+                    // Настроим отображение вида
                     isoView.get_Parameter(BuiltInParameter.VIEW_DETAIL_LEVEL).Set(3);
                     isoView.get_Parameter(BuiltInParameter.MODEL_GRAPHICS_STYLE).Set(4);
 
@@ -76,9 +76,9 @@ namespace CALVADOR.Plugin.General
                 List<double> yPoints = new List<double>();
                 List<double> zPoints = new List<double>();
 
-                // (x) Подгоним рабочую область вида
+                // Подгоним рабочую область вида
                 new FilteredElementCollector(document, currentView.Id).
-                    WhereElementIsNotElementType().Where(q => q.Category is not null && q.Category.CategoryType == CategoryType.Model && q.Category.Id != new ElementId(-2000500)).
+                    WhereElementIsNotElementType().Where(q => q.Category is not null && q.Category.CategoryType == CategoryType.Model && q.Category.Id != new ElementId(BuiltInCategory.OST_Cameras)).
                     ToList().ForEach(element =>
                     {
                         try

@@ -32,10 +32,10 @@ public class FloorColor : CustomExternalCommand
             var doc = uidoc.Document;
             var view = uidoc.ActiveView;
 
-            var view1 = new AlterFloorColourWPF();
+            var window = new AlterFloorColourWPF();
             var viewModel = new AlterFloorColourWPFViewModel();
-            view1.DataContext = viewModel;
-            view1.ShowDialog();
+            window.DataContext = viewModel;
+            window.ShowDialog();
 
             if (viewModel.IsRestore)
             {
@@ -44,9 +44,9 @@ public class FloorColor : CustomExternalCommand
 
                 var ogs = new OverrideGraphicSettings();
                 ogs.SetCutForegroundPatternColor(Autodesk.Revit.DB.Color.InvalidColorValue);
-                ogs.SetCutBackgroundPatternId(new ElementId(-1));
+                ogs.SetCutBackgroundPatternId(ElementId.InvalidElementId);
                 ogs.SetProjectionLineColor(Autodesk.Revit.DB.Color.InvalidColorValue);
-                ogs.SetProjectionLinePatternId(new ElementId(-1));
+                ogs.SetProjectionLinePatternId(ElementId.InvalidElementId);
                 ogs.SetSurfaceTransparency(0);
 
                 var collector = new FilteredElementCollector(doc);
@@ -119,9 +119,8 @@ public class FloorColor : CustomExternalCommand
 
                     var pattern = FilterExtension.TCollector<FillPatternElement>(doc)
                         .FirstOrDefault(f => f.GetFillPattern().IsSolidFill);
-                    var patternId = pattern.Id.IntegerValue;
                     var overrideGraphicSettings = new OverrideGraphicSettings();
-                    overrideGraphicSettings.SetSurfaceForegroundPatternId(new ElementId(patternId));
+                    overrideGraphicSettings.SetSurfaceForegroundPatternId(pattern.Id);
                     AutoUtil.AutoTransaction(doc, () =>
                     {
                         for (var i = 0; i < floorList.Count; i++)
@@ -158,7 +157,7 @@ public class FloorColor : CustomExternalCommand
         colorT = new Color((byte)RandomUtil.GenerateRandomNum(256),
             (byte)RandomUtil.GenerateRandomNum(256),
             (byte)RandomUtil.GenerateRandomNum(256));
-        isDistinct = IsSameColor(colorList, colorT.Red, colorT.Green, colorT.Blue);
+        isDistinct = IsDistinctColor(colorList, colorT.Red, colorT.Green, colorT.Blue);
         if (!isDistinct)
         {
             colorList.Add(colorT);
@@ -173,7 +172,7 @@ public class FloorColor : CustomExternalCommand
         return color;
     }
 
-    private bool IsSameColor(List<Color> colors, byte r, byte g, byte b)
+    private bool IsDistinctColor(List<Color> colors, byte r, byte g, byte b)
     {
         if (colors.Contains(new Color(r, g, b))) return false;
         foreach (Color color in colors)

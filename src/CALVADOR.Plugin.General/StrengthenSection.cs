@@ -107,7 +107,7 @@ namespace CALVADOR.Plugin.General
                 strengthenSectionWPF.Closing += (sender, e) =>
                 {
                     ExtendCache.SaveCache(viewmodel, PluginType.Revit, "StrengthenSectionWPF");
-                    app.Application.DocumentChanged -= DocumentChangedForSomething;
+                    app.Application.DocumentChanged -= DocumentChangedHandler;
                 };
 
                 if (viewmodel.ViewCollectionItem != null)
@@ -131,7 +131,7 @@ namespace CALVADOR.Plugin.General
 
                 strengthenSectionWPF.Show();
 
-                RevitCommandId commandId = RevitCommandId.LookupPostableCommandId((PostableCommand)32955);
+                RevitCommandId commandId = RevitCommandId.LookupPostableCommandId(PostableCommand.Section);
                 bool canPost = commandData.Application.CanPostCommand(commandId);
 
                 if (canPost)
@@ -140,7 +140,7 @@ namespace CALVADOR.Plugin.General
                 }
 
                 app.Idling += IdlingHandler;
-                app.Application.DocumentChanged += DocumentChangedForSomething;
+                app.Application.DocumentChanged += DocumentChangedHandler;
 
                 return Result.Succeeded;
             }
@@ -247,40 +247,40 @@ namespace CALVADOR.Plugin.General
                                 {
                                     transaction1.Start();
 
-                                    if (newSectionView.get_Parameter(unchecked((BuiltInParameter)(-1005123))).IsReadOnly == false)
+                                    if (newSectionView.get_Parameter(BuiltInParameter.VIEWER_BOUND_FAR_CLIPPING).IsReadOnly == false)
                                     {
-                                        newSectionView.get_Parameter(unchecked((BuiltInParameter)(-1005123))).Set(2);
+                                        newSectionView.get_Parameter(BuiltInParameter.VIEWER_BOUND_FAR_CLIPPING).Set(2);
                                     }
-                                    if (newSectionView.get_Parameter(unchecked((BuiltInParameter)(-1005104))).IsReadOnly == false)
+                                    if (newSectionView.get_Parameter(BuiltInParameter.VIEWER_BOUND_OFFSET_FAR).IsReadOnly == false)
                                     {
-                                        newSectionView.get_Parameter(unchecked((BuiltInParameter)(-1005104))).Set(Convert.ToDouble(viewmodel.OffsetValue) / 304.8);
+                                        newSectionView.get_Parameter(BuiltInParameter.VIEWER_BOUND_OFFSET_FAR).Set(Convert.ToDouble(viewmodel.OffsetValue) / 304.8);
                                     }
-                                    if (newSectionView.get_Parameter(unchecked((BuiltInParameter)(-1011002))).IsReadOnly == false)
+                                    if (newSectionView.get_Parameter(BuiltInParameter.VIEW_DETAIL_LEVEL).IsReadOnly == false)
                                     {
-                                        newSectionView.get_Parameter(unchecked((BuiltInParameter)(-1011002))).Set(viewmodel.LevelOfDetail[viewmodel.LevelOfDetailItem].Id);
+                                        newSectionView.get_Parameter(BuiltInParameter.VIEW_DETAIL_LEVEL).Set(viewmodel.LevelOfDetail[viewmodel.LevelOfDetailItem].Id);
                                     }
-                                    if (newSectionView.get_Parameter(unchecked((BuiltInParameter)(-1005165))).IsReadOnly == false)
+                                    if (newSectionView.get_Parameter(BuiltInParameter.MODEL_GRAPHICS_STYLE).IsReadOnly == false)
                                     {
-                                        newSectionView.get_Parameter(unchecked((BuiltInParameter)(-1005165))).Set(viewmodel.VisionStype[viewmodel.VisionStypeItem].Id);
+                                        newSectionView.get_Parameter(BuiltInParameter.MODEL_GRAPHICS_STYLE).Set(viewmodel.VisionStype[viewmodel.VisionStypeItem].Id);
                                     }
-                                    if (newSectionView.get_Parameter(unchecked((BuiltInParameter)(-1005199))).IsReadOnly == false)
+                                    if (newSectionView.get_Parameter(BuiltInParameter.VIEW_TEMPLATE_FOR_SCHEDULE).IsReadOnly == false)
                                     {
                                         //将识别选中的视图样板ID传入视图参数
                                         if (viewmodel.ViewCollectionIndex != 0)
-                                            newSectionView.get_Parameter(unchecked((BuiltInParameter)(-1005199))).Set(new ElementId(viewmodel.ViewCollection[viewmodel.ViewCollectionIndex].Id));
+                                            newSectionView.get_Parameter(BuiltInParameter.VIEW_TEMPLATE_FOR_SCHEDULE).Set(new ElementId(viewmodel.ViewCollection[viewmodel.ViewCollectionIndex].Id));
                                     }
 
-                                    newSectionView.get_Parameter(unchecked((BuiltInParameter)(-1005112))).Set("构件强条体现");
+                                    newSectionView.get_Parameter(BuiltInParameter.VIEW_NAME).Set("构件强条体现");
 
-                                    if (newSectionView.get_Parameter(unchecked((BuiltInParameter)(-1006613))).IsReadOnly == false)
+                                    if (newSectionView.get_Parameter(BuiltInParameter.SECTION_COARSER_SCALE_PULLDOWN_METRIC).IsReadOnly == false)
                                     {
-                                        newSectionView.get_Parameter(unchecked((BuiltInParameter)(-1006613))).Set(uiDocument.ActiveView.get_Parameter(unchecked((BuiltInParameter)(-1005150))).AsInteger());
+                                        newSectionView.get_Parameter(BuiltInParameter.SECTION_COARSER_SCALE_PULLDOWN_METRIC).Set(uiDocument.ActiveView.get_Parameter(BuiltInParameter.VIEW_SCALE).AsInteger());
                                     }
 
                                     try
                                     {
-                                        if (newSectionView.get_Parameter(unchecked((BuiltInParameter)(-1005163))).IsReadOnly == false)
-                                            newSectionView.get_Parameter(unchecked((BuiltInParameter)(-1005163))).Set(4095);
+                                        if (newSectionView.get_Parameter(BuiltInParameter.VIEW_DISCIPLINE).IsReadOnly == false)
+                                            newSectionView.get_Parameter(BuiltInParameter.VIEW_DISCIPLINE).Set(4095);
                                     }
                                     catch
                                     {
@@ -303,14 +303,14 @@ namespace CALVADOR.Plugin.General
                                     pointZList.Sort();
 
                                     double levelElevation = uiDocument.ActiveView.GenLevel.ProjectElevation;
-                                    double value2 = levelElevation + 32.808398950131235;
+                                    double topElevation = levelElevation + 32.808398950131235;
 
                                     foreach (Curve curve in curves)
                                     {
                                         XYZ point0 = curve.GetEndPoint(0);
                                         XYZ point1 = curve.GetEndPoint(1);
-                                        curveLoop.Append(Line.CreateBound(new XYZ(point0.X, point0.Y, Math.Abs(point0.Z - pointZList.FirstOrDefault()) < 0.000001 ? levelElevation : value2),
-                                            new XYZ(point1.X, point1.Y, Math.Abs(point1.Z - pointZList.FirstOrDefault()) < 0.000001 ? levelElevation : value2)));
+                                        curveLoop.Append(Line.CreateBound(new XYZ(point0.X, point0.Y, Math.Abs(point0.Z - pointZList.FirstOrDefault()) < 0.000001 ? levelElevation : topElevation),
+                                            new XYZ(point1.X, point1.Y, Math.Abs(point1.Z - pointZList.FirstOrDefault()) < 0.000001 ? levelElevation : topElevation)));
                                     }
 
                                     cropManager.SetCropShape(curveLoop);
@@ -346,25 +346,20 @@ namespace CALVADOR.Plugin.General
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void DocumentChangedForSomething(object sender, Autodesk.Revit.DB.Events.DocumentChangedEventArgs e)
+        private void DocumentChangedHandler(object sender, Autodesk.Revit.DB.Events.DocumentChangedEventArgs e)
         {
             try
             {
                 listId.Clear();
 
-                ICollection<ElementId> elmAddIds = null;
+                ICollection<ElementId> elmAddIds = e.GetAddedElementIds();
 
-                elmAddIds = e.GetAddedElementIds();
-
-                string newsectionresult2 = elmAddIds.ElementAt(0).ToString();
-                int newsectionresult = int.Parse(newsectionresult2);
+                int newsectionresult = elmAddIds.ElementAt(0).IntegerValue;
 
                 //newsectionresult + 1是因为新建的剖面视图id比新建的视图id刚好小1，这个方法是不得已的方法，主要解决剖面视图的id检测不到的问题
                 ElementId eleid = new ElementId(newsectionresult + 1);
 
-                Element e2 = e.GetDocument().GetElement(eleid);
-                bool flag = e2 is ViewSection;
-                if (flag)
+                if (e.GetDocument().GetElement(eleid) is ViewSection)
                 {
                     listId.Add(eleid);
                     IdleFlag = true;
@@ -376,13 +371,13 @@ namespace CALVADOR.Plugin.General
                     app.Idling -= IdlingHandler;
                 }
 
-                app.Application.DocumentChanged -= DocumentChangedForSomething;
+                app.Application.DocumentChanged -= DocumentChangedHandler;
             }
             catch (Exception)
             {
                 this.strengthenSectionWPF.Close();
                 app.Idling -= IdlingHandler;
-                app.Application.DocumentChanged -= DocumentChangedForSomething;
+                app.Application.DocumentChanged -= DocumentChangedHandler;
             }
         }
     }

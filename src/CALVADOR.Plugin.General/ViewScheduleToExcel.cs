@@ -87,9 +87,9 @@ namespace CALVADOR.Plugin.General
                     {
                         try
                         {
-                            var viewScheduleViewSchedule =
+                            var viewSchedule =
                                 viewschedulelist.FirstOrDefault(s => s.Name == viewScheduleName);
-                            var categoryId = viewScheduleViewSchedule.Definition.CategoryId;
+                            var categoryId = viewSchedule.Definition.CategoryId;
                             var category = Category.GetCategory(doc, categoryId);
                             var helperAdded = false;
                             AutoUtil.AutoTransaction(doc, () =>
@@ -97,22 +97,22 @@ namespace CALVADOR.Plugin.General
                                 try
                                 {
                                     // 添加辅助字段
-                                    var schedulableFields = viewScheduleViewSchedule.Definition.GetSchedulableFields();
+                                    var schedulableFields = viewSchedule.Definition.GetSchedulableFields();
                                     var parameter = schedulableFields
-                                        .FirstOrDefault(x => x.GetHashCode() == -1010106);
-                                    var value = false;
-                                    foreach (var scheduleFieldId in viewScheduleViewSchedule.Definition.GetFieldOrder())
-                                        if (viewScheduleViewSchedule.Definition.GetField(scheduleFieldId)
+                                        .FirstOrDefault(x => x.GetHashCode() == (int)BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS);
+                                    var hasField = false;
+                                    foreach (var scheduleFieldId in viewSchedule.Definition.GetFieldOrder())
+                                        if (viewSchedule.Definition.GetField(scheduleFieldId)
                                                 .GetSchedulableField() ==
                                             parameter)
                                         {
-                                            value = true;
+                                            hasField = true;
                                             break;
                                         }
 
-                                    if (!value && parameter != null)
+                                    if (!hasField && parameter != null)
                                     {
-                                        viewScheduleViewSchedule.Definition.AddField(parameter);
+                                        viewSchedule.Definition.AddField(parameter);
                                         helperAdded = true;
                                     }
                                 }
@@ -143,12 +143,12 @@ namespace CALVADOR.Plugin.General
                             var worksheet =
                                 excelPackage.Workbook.Worksheets.FirstOrDefault(x =>
                                     x.Name.ToLower() == excelParameter.SheetName.ToLower());
-                            if (helperAdded) worksheet.Column(viewScheduleViewSchedule.Definition.GetFieldCount()).Hidden = true;
+                            if (helperAdded) worksheet.Column(viewSchedule.Definition.GetFieldCount()).Hidden = true;
                             excelPackage.Save();
                             if (helperAdded) AutoUtil.AutoTransaction(doc, () =>
                             {
-                                viewScheduleViewSchedule.Definition.RemoveField(
-                                    viewScheduleViewSchedule.Definition.GetFieldCount() - 1);
+                                viewSchedule.Definition.RemoveField(
+                                    viewSchedule.Definition.GetFieldCount() - 1);
                             });
                         }
                         catch (Exception e)
