@@ -27,14 +27,14 @@ namespace CALVADOR.Plugin.General
                 }
 
                 Autodesk.Revit.DB.Color color;
-                bool flag;
+                bool isWhite;
 
                 #region 程序主逻辑
                 color = commandData.Application.Application.BackgroundColor;
-                flag = ((color.Red == 255) && (color.Green == 255) && (color.Blue == 255));
+                isWhite = ((color.Red == 255) && (color.Green == 255) && (color.Blue == 255));
 
 
-                if (flag)
+                if (isWhite)
                 {
                     commandData.Application.Application.BackgroundColor = new Autodesk.Revit.DB.Color(0, 0, 0);
                 }

@@ -26,11 +26,11 @@ namespace CALVADOR.Plugin.General
             Document doc;
             string oldDirectory;
             string folderPath;
-            List<RevitLinkType> RevitLinkTypes;
-            List<RevitLinkType> _RevitLinkTypes;
-            List<string> _RevitLinkInstances;
+            List<RevitLinkType> unusedLinkTypes;
+            List<RevitLinkType> unloadedLinkTypes;
+            List<string> usedTypeIds;
             Transaction trans;
-            Result _result = Result.Succeeded;
+            Result result = Result.Succeeded;
             try
             {
                 uidoc = commandData.Application.ActiveUIDocument;
@@ -43,15 +43,15 @@ namespace CALVADOR.Plugin.General
                     Directory.SetCurrentDirectory(parentDirectory);
                     folderPath = Directory.GetCurrentDirectory();
                 }
-                _RevitLinkInstances = (from o in new FilteredElementCollector(doc).OfClass(typeof(RevitLinkInstance)).Cast<RevitLinkInstance>()
+                usedTypeIds = (from o in new FilteredElementCollector(doc).OfClass(typeof(RevitLinkInstance)).Cast<RevitLinkInstance>()
                                        select o.GetTypeId().ToString()).ToList<string>();
-                RevitLinkTypes = (from RevitLinkType o in new FilteredElementCollector(doc).OfClass(typeof(RevitLinkType)).Cast<RevitLinkType>()
-                                  where !_RevitLinkInstances.Contains(o.Id.ToString())
+                unusedLinkTypes = (from o in new FilteredElementCollector(doc).OfClass(typeof(RevitLinkType)).Cast<RevitLinkType>()
+                                  where !usedTypeIds.Contains(o.Id.ToString())
                                   select o).ToList<RevitLinkType>();
                 List<RevitLinkInstance> unloadedInstances = (from o in new FilteredElementCollector(doc).OfClass(typeof(RevitLinkInstance)).Cast<RevitLinkInstance>()
                                                              where !RevitLinkType.IsLoaded(doc, o.GetTypeId())
                                                              select o).ToList<RevitLinkInstance>();
-                _RevitLinkTypes = (from o in unloadedInstances
+                unloadedLinkTypes = (from o in unloadedInstances
                                    select doc.GetElement(o.GetTypeId())).Cast<RevitLinkType>().ToList<RevitLinkType>();
                 trans = new Transaction(doc, "Reload Link R22");
                 OpenFileDialog openFileDialog = new OpenFileDialog();
@@ -74,13 +74,13 @@ namespace CALVADOR.Plugin.General
                         {
                             RevitLinkType unloadedLinkType = null;
                             RevitLinkType unusedLinkType = null;
-                            if (_RevitLinkTypes.Count != 0)
+                            if (unloadedLinkTypes.Count != 0)
                             {
-                                unloadedLinkType = _RevitLinkTypes.FirstOrDefault(o => ModelPathUtils.ConvertModelPathToUserVisiblePath(o.GetExternalFileReference().GetAbsolutePath()) == path);
+                                unloadedLinkType = unloadedLinkTypes.FirstOrDefault(o => ModelPathUtils.ConvertModelPathToUserVisiblePath(o.GetExternalFileReference().GetAbsolutePath()) == path);
                             }
-                            if (RevitLinkTypes.Count != 0)
+                            if (unusedLinkTypes.Count != 0)
                             {
-                                unusedLinkType = RevitLinkTypes.FirstOrDefault(o => ModelPathUtils.ConvertModelPathToUserVisiblePath(o.GetExternalFileReference().GetAbsolutePath()) == path);
+                                unusedLinkType = unusedLinkTypes.FirstOrDefault(o => ModelPathUtils.ConvertModelPathToUserVisiblePath(o.GetExternalFileReference().GetAbsolutePath()) == path);
                             }
                             string[] pathUnits = path.Split(new char[]
                             {
@@ -146,10 +146,10 @@ namespace CALVADOR.Plugin.General
             }
             catch (Exception ex)
             {
-                _result = Result.Succeeded;
+                result = Result.Succeeded;
                 ErrorLog.WritingErrorLog(ex);
             }
-            return _result;
+            return result;
         }
     }
 }

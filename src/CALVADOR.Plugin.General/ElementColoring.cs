@@ -102,7 +102,7 @@ namespace CALVADOR.Plugin.General
                 }
                 View view = doc.ActiveView;
                 Element fill = new FilteredElementCollector(doc).OfClass(typeof(FillPatternElement)).Cast<FillPatternElement>().Where(x => x.GetFillPattern().IsSolidFill).FirstOrDefault();
-                int ID = int.Parse(fill.Id.ToString());
+                int ID = fill.Id.IntegerValue;
                 Autodesk.Revit.DB.Color color1 = Autodesk.Revit.DB.Color.InvalidColorValue;
                 string[] colors = ExtendCache.ContentValue(cachelist, ConfigStr.COLOR).Split('-');
                 int type = DataConverter.ToInt32(ExtendCache.ContentValue(cachelist,

@@ -25,7 +25,7 @@ namespace CALVADOR.Plugin.General
 
             try
             {
-                var doc = commandData.Application.ActiveUIDocument;
+                var uidoc = commandData.Application.ActiveUIDocument;
 
                 var path = WPFUtil.GetFilePath();
                 if (path == "")
@@ -35,22 +35,20 @@ namespace CALVADOR.Plugin.General
 
                 var excel = new ExcelParameter(new FileInfo(path));
                 var results = excel.As2DArray();
-                AutoUtil.AutoTransaction(doc.Document, () =>
+                AutoUtil.AutoTransaction(uidoc.Document, () =>
                 {
                     for (var rowIndex = 3; rowIndex < results.GetLength(0); rowIndex++)
                     {
-                        var element = doc.Document.GetElement(new ElementId(int.Parse(results[rowIndex, results.GetLength(1) - 1].ToString())));
+                        var element = uidoc.Document.GetElement(new ElementId(int.Parse(results[rowIndex, results.GetLength(1) - 1].ToString())));
                         for (var columnIndex = 0; columnIndex < results.GetLength(1); columnIndex++)
                         {
                             try
                             {
                                 var parameter = element.GetParameter(results[1, columnIndex].ToString());
 
-                                var flag =  parameter == null ||
-                                            parameter.IsReadOnly ||
-                                           parameter.AsValueString() == results[rowIndex, columnIndex].ToString();
-
-                                if (flag)
+                                if (parameter == null ||
+                                    parameter.IsReadOnly ||
+                                    parameter.AsValueString() == results[rowIndex, columnIndex].ToString())
                                 {
                                     continue;
                                 }

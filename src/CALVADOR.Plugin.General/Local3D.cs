@@ -39,13 +39,13 @@ namespace CALVADOR.Plugin.General
                         return Result.Cancelled;
                     }
 
-                    BoundingBoxXYZ bbMin = new BoundingBoxXYZ();
+                    BoundingBoxXYZ sectionBox = new BoundingBoxXYZ();
                     double baseY = uidoc.ActiveView.GenLevel.ProjectElevation;
 
                     List<double> listOriginalZ = new List<double>();
                     {
-                        var G = new FilteredElementCollector(doc).WherePasses(new ElementClassFilter(typeof(Level)));
-                        foreach (var o in G)
+                        var collector = new FilteredElementCollector(doc).WherePasses(new ElementClassFilter(typeof(Level)));
+                        foreach (var o in collector)
                         {
                             var level = o as Level;
                             var e = level.ProjectElevation;
@@ -58,24 +58,24 @@ namespace CALVADOR.Plugin.General
 
                     if (listOriginalZ.Count == 0)
                     {
-                        bbMin.Max = new XYZ(listOriginalX.Max(), listOriginalY.Max(), baseY + 26.246719160105);
-                        bbMin.Min = new XYZ(listOriginalX.Min(), listOriginalY.Min(), baseY);
+                        sectionBox.Max = new XYZ(listOriginalX.Max(), listOriginalY.Max(), baseY + 26.246719160105);
+                        sectionBox.Min = new XYZ(listOriginalX.Min(), listOriginalY.Min(), baseY);
                     }
                     else
                     {
-                        var y = listOriginalZ
+                        var nearest = listOriginalZ
                             .AsParallel()
                             .Select(x => new { Value = x, Diff = Math.Abs(x - baseY) })
                             .OrderBy(x => x.Diff)
                             .First();
-                        bbMin.Max = new XYZ(listOriginalX.Max(), listOriginalY.Max(), y.Value);
-                        bbMin.Min = new XYZ(listOriginalX.Min(), listOriginalY.Min(), baseY - 6.246719160105);
+                        sectionBox.Max = new XYZ(listOriginalX.Max(), listOriginalY.Max(), nearest.Value);
+                        sectionBox.Min = new XYZ(listOriginalX.Min(), listOriginalY.Min(), baseY - 6.246719160105);
                     }
 
                     View3D view3d = null;
                     {
-                        var G = new FilteredElementCollector(doc).WherePasses(new ElementClassFilter(typeof(View3D)));
-                        foreach (var o in G)
+                        var collector = new FilteredElementCollector(doc).WherePasses(new ElementClassFilter(typeof(View3D)));
+                        foreach (var o in collector)
                         {
                             if (o.Name == "3D_ZH")
                             {
@@ -94,19 +94,19 @@ namespace CALVADOR.Plugin.General
                         if (view3d.get_Parameter(BuiltInParameter.VIEW_NAME).IsReadOnly == false) view3d.get_Parameter(BuiltInParameter.VIEW_NAME).Set("3D_ZH");
                         if (view3d.get_Parameter(BuiltInParameter.VIEW_DISCIPLINE).IsReadOnly == false) view3d.get_Parameter(BuiltInParameter.VIEW_DISCIPLINE).Set(4095);
                     }
-                    view3d.SetSectionBox(bbMin);
+                    view3d.SetSectionBox(sectionBox);
                     transaction.Commit();
 
                     uidoc.ActiveView = view3d;
                     return Result.Succeeded;
                 }
 
-                ICollection<ElementId> sletionIds = sel.GetElementIds();
-                if (sletionIds.Count == 0)
+                ICollection<ElementId> selectionIds = sel.GetElementIds();
+                if (selectionIds.Count == 0)
                 {
                     try
                     {
-                        sletionIds = sel.PickObjects(ObjectType.Element).Select(o => o.ElementId).ToList();
+                        selectionIds = sel.PickObjects(ObjectType.Element).Select(o => o.ElementId).ToList();
                     }
                     catch
                     {
@@ -119,7 +119,7 @@ namespace CALVADOR.Plugin.General
                     List<double> ListOriginalY = new List<double>();
                     List<double> ListOriginalZ = new List<double>();
 
-                    foreach (var ele in sletionIds)
+                    foreach (var ele in selectionIds)
                     {
                         try
                         {
@@ -138,15 +138,15 @@ namespace CALVADOR.Plugin.General
                         catch { }
                     }
 
-                    BoundingBoxXYZ bbMax = new BoundingBoxXYZ();
+                    BoundingBoxXYZ sectionBox = new BoundingBoxXYZ();
 
-                    bbMax.Max = new XYZ(ListOriginalX.Max() + 2, ListOriginalY.Max() + 2, ListOriginalZ.Max() + 2);
-                    bbMax.Min = new XYZ(ListOriginalX.Min() - 2, ListOriginalY.Min() - 2, ListOriginalZ.Min() - 2);
+                    sectionBox.Max = new XYZ(ListOriginalX.Max() + 2, ListOriginalY.Max() + 2, ListOriginalZ.Max() + 2);
+                    sectionBox.Min = new XYZ(ListOriginalX.Min() - 2, ListOriginalY.Min() - 2, ListOriginalZ.Min() - 2);
 
                     View3D view3d = null;
                     {
-                        var G = new FilteredElementCollector(doc).WherePasses(new ElementClassFilter(typeof(View3D)));
-                        foreach (var o in G)
+                        var collector = new FilteredElementCollector(doc).WherePasses(new ElementClassFilter(typeof(View3D)));
+                        foreach (var o in collector)
                         {
                             if (o.Name == "3D_ZH")
                             {
@@ -165,12 +165,12 @@ namespace CALVADOR.Plugin.General
                         if (view3d.get_Parameter(BuiltInParameter.VIEW_NAME).IsReadOnly == false) view3d.get_Parameter(BuiltInParameter.VIEW_NAME).Set("3D_ZH");
                         if (view3d.get_Parameter(BuiltInParameter.VIEW_DISCIPLINE).IsReadOnly == false) view3d.get_Parameter(BuiltInParameter.VIEW_DISCIPLINE).Set(4095);
                     }
-                    view3d.SetSectionBox(bbMax);
+                    view3d.SetSectionBox(sectionBox);
 
                     if (uidoc.ActiveView is View3D)
                     {
-                        View3D view_modelCurrent = uidoc.ActiveView as View3D;
-                        view3d.SetOrientation(new ViewOrientation3D(view_modelCurrent.GetOrientation().EyePosition, view_modelCurrent.GetOrientation().UpDirection, view_modelCurrent.GetOrientation().ForwardDirection));
+                        View3D currentView = uidoc.ActiveView as View3D;
+                        view3d.SetOrientation(new ViewOrientation3D(currentView.GetOrientation().EyePosition, currentView.GetOrientation().UpDirection, currentView.GetOrientation().ForwardDirection));
                     }
                     transaction.Commit();
 

@@ -45,48 +45,43 @@ namespace CALVADOR.Plugin.General
                 windowStyleHelper.ActivateRevitWindow(false);
                 string xmlPath = FileHelper.GetCacheGeneral(locationPortalViewModel.GetType(), "LocationPortalInfoCache");
                 List<CacheModel> cacheModels = XmlHelper.LoadWindowSetForXml(xmlPath, "IsKeepView");
-                bool flag = cacheModels.Count > 0;
-                if (flag)
+                if (cacheModels.Count > 0)
                 {
                     locationPortalViewModel.IsKeepView = Convert.ToBoolean(cacheModels[0].Content);
                 }
                 UIView uIView = null;
-                XYZ xYZ = new XYZ();
-                XYZ xYZ2 = new XYZ(0.0, 1.0, 0.0);
-                XYZ xYZ3 = new XYZ(0.0, 0.0, -1.0);
-                List<XYZ> list = null;
+                XYZ eyePosition = new XYZ();
+                XYZ upDirection = new XYZ(0.0, 1.0, 0.0);
+                XYZ forwardDirection = new XYZ(0.0, 0.0, -1.0);
+                List<XYZ> zoomCorners = null;
                 IList<UIView> openUIViews = uIDocument.GetOpenUIViews();
                 foreach (UIView item in openUIViews)
                 {
-                    bool flag3 = item.ViewId == document.ActiveView.Id;
-                    if (flag3)
+                    if (item.ViewId == document.ActiveView.Id)
                     {
                         uIView = item;
                         break;
                     }
                 }
-                list = uIView.GetZoomCorners().ToList();
+                zoomCorners = uIView.GetZoomCorners().ToList();
                 Autodesk.Revit.DB.View3D view3D = view as Autodesk.Revit.DB.View3D;
-                bool flag2 = view is Autodesk.Revit.DB.View3D;
-                if (flag2)
+                if (view is Autodesk.Revit.DB.View3D)
                 {
-                    xYZ = view3D.GetOrientation().EyePosition;
-                    xYZ2 = view3D.GetOrientation().UpDirection;
-                    xYZ3 = view3D.GetOrientation().ForwardDirection;
+                    eyePosition = view3D.GetOrientation().EyePosition;
+                    upDirection = view3D.GetOrientation().UpDirection;
+                    forwardDirection = view3D.GetOrientation().ForwardDirection;
                 }
                 while (true)
                 {
-                    bool flag4 = view is Autodesk.Revit.DB.View3D;
-                    if (flag4)
+                    if (view is Autodesk.Revit.DB.View3D)
                     {
-                        bool isKeepView = locationPortalViewModel.IsKeepView;
-                        if (isKeepView)
+                        if (locationPortalViewModel.IsKeepView)
                         {
                             document.AutoTransaction(() => view3D.SetOrientation(new ViewOrientation3D(new XYZ(), new XYZ(0.0, 1.0, 0.0), new XYZ(0.0, 0.0, -1.0))));
                         }
                         else
                         {
-                            document.AutoTransaction(() => view3D.SetOrientation(new ViewOrientation3D(xYZ, xYZ2, xYZ3)));
+                            document.AutoTransaction(() => view3D.SetOrientation(new ViewOrientation3D(eyePosition, upDirection, forwardDirection)));
                         }
                     }
                     uIView.ZoomToFit();
@@ -95,26 +90,22 @@ namespace CALVADOR.Plugin.General
                         PickedBox pickedBox = uIDocument.Selection.PickBox(PickBoxStyle.Directional);
                         uIView.ZoomAndCenterRectangle(pickedBox.Max, pickedBox.Min);
                         uIDocument.RefreshActiveView();
-                        bool isKeepView = locationPortalViewModel.IsKeepView;
-                        XmlHelper.SaveWindowSetToXml(xmlPath, "IsKeepView", true.ToString(), "IsSaveSet", isKeepView.ToString());
+                        XmlHelper.SaveWindowSetToXml(xmlPath, "IsKeepView", true.ToString(), "IsSaveSet", locationPortalViewModel.IsKeepView.ToString());
                         break;
                     }
                     catch
                     {
-                        bool isok = locationPortalViewModel.Isok;
-                        if (isok)
+                        if (locationPortalViewModel.Isok)
                         {
                             locationPortalViewModel.Isok = false;
                             continue;
                         }
-                        bool flag5 = view is Autodesk.Revit.DB.View3D;
-                        if (flag5)
+                        if (view is Autodesk.Revit.DB.View3D)
                         {
-                            document.AutoTransaction(() => view3D.SetOrientation(new ViewOrientation3D(xYZ, xYZ2, xYZ3)));
+                            document.AutoTransaction(() => view3D.SetOrientation(new ViewOrientation3D(eyePosition, upDirection, forwardDirection)));
                         }
-                        uIView.ZoomAndCenterRectangle(list[0], list[1]);
-                        bool isKeepView = locationPortalViewModel.IsKeepView;
-                        XmlHelper.SaveWindowSetToXml(xmlPath, "IsKeepView", true.ToString(), "IsSaveSet", isKeepView.ToString());
+                        uIView.ZoomAndCenterRectangle(zoomCorners[0], zoomCorners[1]);
+                        XmlHelper.SaveWindowSetToXml(xmlPath, "IsKeepView", true.ToString(), "IsSaveSet", locationPortalViewModel.IsKeepView.ToString());
                         locationPortalWPF.Close();
                         return Result.Succeeded;
                     }

@@ -63,13 +63,12 @@ namespace CALVADOR.Plugin.General
         {
             XYZ localY = XYZ.BasisZ.CrossProduct(viewdir);
             //创建视图剖切框
-            BoundingBoxXYZ boundingBoxXYZ = null;
             Transform tran = Transform.Identity;
             tran.BasisX = localY;
             tran.BasisY = XYZ.BasisZ;
             tran.BasisZ = viewdir;
             tran.Origin = globalPoint;
-            boundingBoxXYZ = new BoundingBoxXYZ()
+            BoundingBoxXYZ boundingBoxXYZ = new BoundingBoxXYZ()
             {
                 Transform = tran
             };
@@ -181,16 +180,10 @@ namespace CALVADOR.Plugin.General
                         if (j.AsCurve() is Line)
                         {
                             var l = j.AsCurve() as Line;
-                            double len = l.GetEndPoint(0).Y;
-                            bool isParallel = Math.Abs(len - (len = l.GetEndPoint(1).Y)) > 1e-6
-                                ? false
-                                : true;
+                            bool isParallel = Math.Abs(l.GetEndPoint(0).Y - l.GetEndPoint(1).Y) <= 1e-6;
                             if (!isParallel)
                             {
-                                len = l.GetEndPoint(0).Z;
-                                isParallel = Math.Abs(len - (len = l.GetEndPoint(1).Z)) > 1e-6
-                                    ? false
-                                    : true;
+                                isParallel = Math.Abs(l.GetEndPoint(0).Z - l.GetEndPoint(1).Z) <= 1e-6;
                             }
                             if (isParallel)
                             {

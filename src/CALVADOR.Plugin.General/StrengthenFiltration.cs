@@ -41,14 +41,12 @@ namespace CALVADOR.Plugin.General
 
                 Element element = null;
 
-                var flag = sel.GetElementIds().Count == 1;
-                if (flag)
+                if (sel.GetElementIds().Count == 1)
                 {
                     element = doc.GetElement(sel.GetElementIds().FirstOrDefault());
                 }
 
-                var flag2 = element == null;
-                if (flag2)
+                if (element == null)
                 {
                     try
                     {
@@ -71,38 +69,37 @@ namespace CALVADOR.Plugin.General
 
                 var filtrationWPF = new StrengthenFiltrationWPF();
 
-                var common = new StrengthenFiltrationWPFViewModel();
+                var viewModel = new StrengthenFiltrationWPFViewModel();
 
-                common.window = filtrationWPF;
+                viewModel.window = filtrationWPF;
 
-                var flag3 = element.Category == null;
-                if (flag3)
+                if (element.Category == null)
                 {
                     return Result.Succeeded;
                 }
 
-                common.CategoryName = $"{element.Category.Name}";
+                viewModel.CategoryName = $"{element.Category.Name}";
 
-                common.SymbolName = $"{element.Name}";
+                viewModel.SymbolName = $"{element.Name}";
 
-                ExtendCache.SettingCache(common, PluginType.General, "StrengthenFiltration");
+                ExtendCache.SettingCache(viewModel, PluginType.General, "StrengthenFiltration");
 
-                if (common.SelCheckBox != "" && arr.Remove(common.SelCheckBox))
+                if (viewModel.SelCheckBox != "" && arr.Remove(viewModel.SelCheckBox))
                 {
-                    arr.Insert(0, common.SelCheckBox);
+                    arr.Insert(0, viewModel.SelCheckBox);
                 }
                 else
                 {
-                    common.SelCheckBox = arr.FirstOrDefault();
+                    viewModel.SelCheckBox = arr.FirstOrDefault();
                 }
 
-                common.StringArr = arr;
+                viewModel.StringArr = arr;
 
-                filtrationWPF.DataContext = common;
+                filtrationWPF.DataContext = viewModel;
 
                 filtrationWPF.ShowDialog();
 
-                if (!common.isok)
+                if (!viewModel.isok)
                 {
                     return Result.Succeeded;
                 }
@@ -113,8 +110,7 @@ namespace CALVADOR.Plugin.General
 
                 FilteredElementCollector fit = null;
 
-                var flag7 = common.IsAll;
-                if (flag7)
+                if (viewModel.IsAll)
                 {
                     fit = collector.WhereElementIsNotElementType();
                 }
@@ -127,44 +123,41 @@ namespace CALVADOR.Plugin.General
 
                 var elementId = element.GetTypeId();
 
-                var value1 = element.LookupParameter(common.SelCheckBox).AsValueString();
+                var value1 = element.LookupParameter(viewModel.SelCheckBox).AsValueString();
 
-                var flag9 = value1 == null;
-                if (flag9) value1 = element.LookupParameter(common.SelCheckBox).AsString();
+                if (value1 == null) value1 = element.LookupParameter(viewModel.SelCheckBox).AsString();
 
                 var list = new List<ElementId>();
 
-                foreach (var school in fit)
+                foreach (var item in fit)
                 {
-                    if (school.LookupParameter(common.SelCheckBox) == null) continue;
+                    if (item.LookupParameter(viewModel.SelCheckBox) == null) continue;
 
-                    var n = school.LookupParameter(common.SelCheckBox).AsValueString();
+                    var n = item.LookupParameter(viewModel.SelCheckBox).AsValueString();
 
-                    var flag6 = n == null;
-                    if (flag6) n = school.LookupParameter(common.SelCheckBox).AsString();
+                    if (n == null) n = item.LookupParameter(viewModel.SelCheckBox).AsString();
 
-                    var flag10 = (n == value1);
+                    var isSameValue = n == value1;
 
-                    if (common.IsAll)
+                    if (viewModel.IsAll)
                     {
-                        if (flag10)
+                        if (isSameValue)
                         {
-                            list.Add(school.Id);
+                            list.Add(item.Id);
                         }
                     }
-                    else if (common.IsSymbol)
+                    else if (viewModel.IsSymbol)
                     {
-                        var flag8 = school.GetTypeId() == elementId;
-                        if (flag8 && flag10)
+                        if (item.GetTypeId() == elementId && isSameValue)
                         {
-                            list.Add(school.Id);
+                            list.Add(item.Id);
                         }
                     }
-                    else if (common.IsCategory)
+                    else if (viewModel.IsCategory)
                     {
-                        if (flag10)
+                        if (isSameValue)
                         {
-                            list.Add(school.Id);
+                            list.Add(item.Id);
                         }
                     }
                 }

@@ -32,8 +32,7 @@ namespace CALVADOR.Plugin.General
 
                 foreach (RibbonTab tab in ComponentManager.Ribbon.Tabs)
                 {
-                    bool isToalTab = tab.GetType().ToString() == CALVADOR.Plugin.Common.Helper.StringHelper.GetTextByResultID(3652);
-                    if (isToalTab)
+                    if (tab.GetType().ToString() == CALVADOR.Plugin.Common.Helper.StringHelper.GetTextByResultID(3652))
                     {
                         var tabData = new TablterData();
                         tabData.Name = tab.AutomationName;
@@ -64,15 +63,13 @@ namespace CALVADOR.Plugin.General
 
                     foreach (RibbonTab tab in ComponentManager.Ribbon.Tabs)
                     {
-                        bool isToalTab = tab.GetType().ToString() == CALVADOR.Plugin.Common.Helper.StringHelper.GetTextByResultID(3652);
-                        if (isToalTab)
+                        if (tab.GetType().ToString() == CALVADOR.Plugin.Common.Helper.StringHelper.GetTextByResultID(3652))
                         {
                             tab.IsVisible = true;
 
                             foreach (string str in vm.tabListto)
                             {
-                                bool isToalTaAnother = (string)tab.AutomationName == str;
-                                if (isToalTaAnother)
+                                if (tab.AutomationName == str)
                                 {
                                     tab.IsVisible = false;
 
