@@ -81,17 +81,17 @@ namespace CALVADOR.Plugin.General
                         ElementColoringWPFViewModel.waysOfColoring = DataConverter.ToInt32(ExtendCache.ContentValue(cachelist, ConfigStr.COLORING));
                         ElementColoringWPFViewModel.elementLocation = DataConverter.ToInt32(ExtendCache.ContentValue(cachelist, ConfigStr.Location));
                         ElementColoringWPFViewModel.colorstr = ExtendCache.ContentValue(cachelist, ConfigStr.COLOR);
-                        string[] clors = ElementColoringWPFViewModel.colorstr.Split('-');
-                        if (clors.Length == 3)
+                        string[] rgb = ElementColoringWPFViewModel.colorstr.Split('-');
+                        if (rgb.Length == 3)
                         {
-                            viewModel.ElementColor = new Autodesk.Revit.DB.Color(byte.Parse(clors[0]), byte.Parse(clors[1]), byte.Parse(clors[2]));
+                            viewModel.ElementColor = new Autodesk.Revit.DB.Color(byte.Parse(rgb[0]), byte.Parse(rgb[1]), byte.Parse(rgb[2]));
                         }
-                        string type1 = ExtendCache.ContentValue(cachelist,
+                        string buttonColor = ExtendCache.ContentValue(cachelist,
                             nameof(ElementColoringWPFViewModel.ButtonBackGroundColor));
                         viewModel.ButtonBackGroundColor = new BrushConverter()
-                            .ConvertFromInvariantString(string.IsNullOrEmpty(type1)
+                            .ConvertFromInvariantString(string.IsNullOrEmpty(buttonColor)
                             ? ElementColoringWPFViewModel.WhiteColor
-                            : type1) as Brush;
+                            : buttonColor) as Brush;
                         viewModel.IsLucency = DataConverter.ToBoolean(ExtendCache.ContentValue(cachelist,
                             nameof(ElementColoringWPFViewModel.IsLucency)));
                     }

@@ -49,8 +49,7 @@ namespace CALVADOR.Plugin.General
 
                 window.ShowDialog();
 
-                bool confirm = vm.IsConfirm;
-                if (confirm)
+                if (vm.IsConfirm)
                 {
                     string path = FileHelper.GetFilePath<TabControlWPFViewModel>(CALVADOR.Plugin.Common.Helper.StringHelper.GetTextByResultID(2282),
                             new string[]
