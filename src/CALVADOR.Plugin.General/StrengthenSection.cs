@@ -287,7 +287,7 @@ namespace CALVADOR.Plugin.General
                                     }
 
                                     //获取视图，并裁剪
-                                    View view = newSectionView as View;
+                                    View view = newSectionView;
                                     ViewCropRegionShapeManager cropManager = view.GetCropRegionShapeManager();
 
                                     //裁剪区域为矩形的话，可以使用ViewCropRegionShapeManager中的下列API
